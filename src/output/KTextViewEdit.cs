@@ -1267,6 +1267,96 @@ namespace AldaVex
                 InitDrawRec();
             }
         }
+        //Add Char At End
+        private void AddCharInfo(Char AddChar)
+        {
+            int CharInfoLen;
+            int AddX = 0;
+            int AddY = 0;
+            DrawObj.CharStruct[] CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow];
+            DrawObj.CharStruct TempStr;
+            //
+            TempStr = new DrawObj.CharStruct();
+            TempStr.SelSat = 0;
+            TempStr.Back_Col = _Draw_BackCol;
+            TempStr.Char_Col = _Draw_FontCol;
+            TempStr.Char_Font = _DrawFont;
+            //
+            CharInfoLen = CharInfo.Length;
+            //求新字符坐标
+            if (CharInfoLen > 0)
+            {
+                TempStr.BackRect = new System.Drawing.Rectangle(CharInfo[CharInfoLen - 1].BackRect.Right, 0, 0, 0);
+            }
+            else
+            {
+                TempStr.BackRect = new System.Drawing.Rectangle(0, 0, 0, 0);
+            }
+            MeasureCharInfo(ref TempStr, Convert.ToString(AddChar));
+            //超出行宽时换到新行
+            if (CharInfoLen > 0 && AddChar != '\r' && TempStr.BackRect.Right > _LineWidth)
+            {
+                AddNewLine();
+                _CurWorkRow++;
+                _Draw_Obj.LinPos[_CurWorkRow] = new Point(0, _Draw_Obj.LinPos[_CurWorkRow - 1].Y + _Draw_Obj.LinSize[_CurWorkRow - 1].Height + _Draw_Obj.LineSpac);
+                CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow];
+                CharInfoLen = 0;
+                TempStr.RingRect.Offset(-TempStr.BackRect.Left, 0);
+                TempStr.BackRect.Offset(-TempStr.BackRect.Left, 0);
+            }
+            TempStr.DrawPos = new System.Drawing.Point(TempStr.BackRect.X, TempStr.BackRect.Y);
+            Array.Resize(ref CharInfo, CharInfoLen + 1);
+            CharInfo.SetValue(TempStr, CharInfoLen);
+            _Draw_Obj.CharInfo[_CurWorkRow] = CharInfo;
+            _Draw_Obj.CharStr[_CurWorkRow] = _Draw_Obj.CharStr[_CurWorkRow] + Convert.ToString(AddChar);
+            if (CharInfoLen == 0)
+            {
+                _Draw_Obj.LinSize[_CurWorkRow] = new Size(TempStr.BackRect.Right, TempStr.BackRect.Height);
+            }
+            else
+            {
+                _Draw_Obj.LinSize[_CurWorkRow] = new Size(TempStr.BackRect.Right, Math.Max(_Draw_Obj.LinSize[_CurWorkRow].Height, TempStr.BackRect.Height));
+            }
+            _CurWorkCol = CharInfoLen + 1;
+            //回车结束本行,再开一空行
+            if (AddChar == '\r')
+            {
+                AddNewLine();
+                _CurWorkRow++;
+                _CurWorkCol = 0;
+                _Draw_Obj.LinPos[_CurWorkRow] = new Point(0, _Draw_Obj.LinPos[_CurWorkRow - 1].Y + _Draw_Obj.LinSize[_CurWorkRow - 1].Height + _Draw_Obj.LineSpac);
+                _Draw_Obj.LinSize[_CurWorkRow] = new Size(0, _CurFont_CartH);
+                TempStr.RingRect.Offset(-TempStr.BackRect.Left, 0);
+                TempStr.BackRect.Offset(-TempStr.BackRect.Left, 0);
+            }
+            //
+            _Draw_Caret.Caret_X = _Draw_ClientRec.Left + TempStr.BackRect.Right;
+            _Draw_Caret.Caret_Y = _Draw_ClientRec.Top + _Draw_Obj.LinPos[_CurWorkRow].Y + TempStr.BackRect.Top - _CurViewPos.Y;
+            _Draw_Caret.Caret_Height = TempStr.BackRect.Height;
+            //
+            if (TempStr.PosSat == 0)
+            {
+                AddY = Convert.ToInt32((_Draw_Obj.LinSize[_CurWorkRow].Height - TempStr.BackRect.Height) * VerAlig_But);
+                _Draw_Caret.Caret_Y += AddY;
+            }
+            //
+            if (_Draw_Obj.LinSat == 1)
+            {
+                AddX = (_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width) / 2;
+            }
+            else if (_Draw_Obj.LinSat == 2)
+            {
+                AddX = _LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width;
+            }
+            _Draw_Caret.Caret_X += AddX;
+            if (_CurSelSat > 0)
+            {
+                _CurSelSat = 0;
+                _CurSelSatOld = 0;
+            }
+            //
+            DrawLineString(_Draw_Obj.CharStr[_CurWorkRow], (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow]);
+        }
         //Next Char Ifo
         private void InsertCharInfo(Char AddChar)
         {
@@ -1474,7 +1564,7 @@ namespace AldaVex
                         {
                             DeleteLine(j);
                         }
-                        else
+                        else if (Endn > Star)
                         {
                             CharInfoLen -= Endn;
                             AddX = CharInfo[Star].BackRect.Left - CharInfo[(Endn) - 1].BackRect.Right;
@@ -1503,7 +1593,7 @@ namespace AldaVex
                     }
                     else
                     {
-                        if (_CurWorkCol == 0)
+                        if (_CurWorkCol == 0 && _CurWorkRow > 0)
                         {
                             CharInfoLen = _Draw_Obj.CharStr[_CurWorkRow - 1].Length;
                             if (_Draw_Obj.CharStr[_CurWorkRow - 1].Substring(CharInfoLen - 1, 1) != "\r")
@@ -1699,6 +1789,85 @@ namespace AldaVex
             {
                 _CurSelSat = 0;
                 _CurSelSatOld = 0;
+            }
+        }
+        //从CurRow行起重新分行: '\r'结束一行,超出行宽的字符换到下一行
+        private void Rest_RangeCharInfo(int CurRow)
+        {
+            int i, k, CharInfoLen, RowN, RowEnd;
+            int PosX = 0;
+            int RowH = 0;
+            String AllStr = "";
+            DrawObj.CharStruct[] AllInfo = new DrawObj.CharStruct[0];
+            DrawObj.CharStruct[] CharInfo;
+            int[] RowSat = new int[] { 0 };          //各行第一个字符的位置
+            //取出CurRow行以后的全部字符
+            for (k = CurRow; k < _Draw_Obj.LinPos.Length; k++)
+            {
+                CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
+                CharInfoLen = AllInfo.Length;
+                Array.Resize(ref AllInfo, CharInfoLen + CharInfo.Length);
+                CharInfo.CopyTo(AllInfo, CharInfoLen);
+                AllStr = AllStr + _Draw_Obj.CharStr[k];
+            }
+            //求各行的起点
+            for (i = 0; i < AllStr.Length; i++)
+            {
+                if (AllStr[i] != '\r' && i > RowSat[RowSat.Length - 1] && PosX + AllInfo[i].BackRect.Width > _LineWidth)
+                {
+                    Array.Resize(ref RowSat, RowSat.Length + 1);
+                    RowSat[RowSat.Length - 1] = i;
+                    PosX = 0;
+                }
+                PosX += AllInfo[i].BackRect.Width;
+                if (AllStr[i] == '\r')
+                {
+                    Array.Resize(ref RowSat, RowSat.Length + 1);
+                    RowSat[RowSat.Length - 1] = i + 1;
+                    PosX = 0;
+                }
+            }
+            //写回各行
+            for (k = 0; k < RowSat.Length; k++)
+            {
+                RowN = CurRow + k;
+                if (RowN >= _Draw_Obj.LinPos.Length)
+                {
+                    AddNewLine();
+                }
+                RowEnd = AllStr.Length;
+                if (k + 1 < RowSat.Length)
+                {
+                    RowEnd = RowSat[k + 1];
+                }
+                CharInfo = new DrawObj.CharStruct[RowEnd - RowSat[k]];
+                PosX = 0;
+                RowH = _CurFont_CartH;
+                for (i = RowSat[k]; i < RowEnd; i++)
+                {
+                    if (i == RowSat[k] || RowH < AllInfo[i].BackRect.Height)
+                    {
+                        RowH = AllInfo[i].BackRect.Height;
+                    }
+                    AllInfo[i].BackRect.Location = new Point(PosX, 0);
+                    AllInfo[i].RingRect.Location = new Point(PosX, 0);
+                    AllInfo[i].DrawPos = new Point(PosX, 0);
+                    PosX += AllInfo[i].BackRect.Width;
+                    CharInfo[i - RowSat[k]] = AllInfo[i];
+                }
+                _Draw_Obj.CharInfo[RowN] = CharInfo;
+                _Draw_Obj.CharStr[RowN] = AllStr.Substring(RowSat[k], RowEnd - RowSat[k]);
+                _Draw_Obj.LinSize[RowN] = new Size(PosX, RowH);
+                _Draw_Obj.LinPos[RowN] = new Point(0, 0);
+                if (RowN > 0)
+                {
+                    _Draw_Obj.LinPos[RowN] = new Point(0, _Draw_Obj.LinPos[RowN - 1].Y + _Draw_Obj.LinSize[RowN - 1].Height + _Draw_Obj.LineSpac);
+                }
+            }
+            //删除多余的行
+            while (_Draw_Obj.LinPos.Length > CurRow + RowSat.Length)
+            {
+                DeleteLine(_Draw_Obj.LinPos.Length - 1);
             }
         }
         //
@@ -2398,7 +2567,7 @@ namespace AldaVex
         //
         private void DelStringHighlight()
         {
-            int i, j, k, tmpi;
+            int i, j, k, tmpi, maxx;
             DrawObj.CharStruct[] CharStructs;
             //
             if (_CurSelSat == _CurSelSatOld)
@@ -2409,7 +2578,7 @@ namespace AldaVex
                     {
                         i = _CurEndRow;
                         j = _CurEndRowOld;
-                        for (k = i; k <= j; k++)
+                        for (k = i, maxx = j; k <= maxx; k++)
                         {
                             CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
                             i = 0;
@@ -2438,7 +2607,7 @@ namespace AldaVex
                     {
                         i = _CurEndRowOld;
                         j = _CurEndRow;
-                        for (k = i; k <= j; k++)
+                        for (k = i, maxx = j; k <= maxx; k++)
                         {
                             CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
                             i = 0;
@@ -2467,7 +2636,7 @@ namespace AldaVex
                 //'取出最上部及最底部的行号
                 i = Math.Min(_CurWorkRow, _CurEndRowOld);
                 j = Math.Max(_CurWorkRow, _CurEndRowOld);
-                for (k = i; k <= j; k++)
+                for (k = i, maxx = j; k <= maxx; k++)
                 {
                     CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
                     i = 0;
@@ -2882,6 +3051,63 @@ namespace AldaVex
             oRTB1.SelectAll();
             System.Windows.Forms.Clipboard.Clear();
             System.Windows.Forms.Clipboard.SetData(System.Windows.Forms.DataFormats.Rtf, oRTB1.SelectedRtf);
+            oRTB1.Dispose();
+        }
+        //粘贴剪贴板的内容(RTF保留字体和颜色)
+        private void PasteClipStr()
+        {
+            int i, k;
+            int LinesN;
+            String PasteStr = "";
+            Font OldFont = _DrawFont;
+            Color OldCol = _Draw_FontCol;
+            RichTextBox oRTB1 = new RichTextBox();
+            if (System.Windows.Forms.Clipboard.ContainsData(System.Windows.Forms.DataFormats.Rtf))
+            {
+                oRTB1.Rtf = (String)System.Windows.Forms.Clipboard.GetData(System.Windows.Forms.DataFormats.Rtf);
+                PasteStr = oRTB1.Text;
+                //RTF结尾的\par不是新行
+                if (PasteStr.EndsWith("\n"))
+                {
+                    PasteStr = PasteStr.Remove(PasteStr.Length - 1);
+                }
+            }
+            else if (System.Windows.Forms.Clipboard.ContainsText())
+            {
+                PasteStr = System.Windows.Forms.Clipboard.GetText();
+            }
+            for (i = 0; i < PasteStr.Length; i++)
+            {
+                //换行只在多行时有效,其余控制字符不要
+                if (char.IsControl(PasteStr[i]) && (PasteStr[i] != '\n' || _MulLine == false))
+                {
+                    continue;
+                }
+                if (oRTB1.TextLength > 0)
+                {
+                    oRTB1.Select(i, 1);
+                    _DrawFont = oRTB1.SelectionFont;
+                    _Draw_FontCol = oRTB1.SelectionColor;
+                    for (k = 0; k < 8; k++)
+                    {
+                        if (GetColValByIndex(k).ToArgb() == _Draw_FontCol.ToArgb())
+                        {
+                            _Draw_FontCol = GetColValByIndex(k);
+                        }
+                    }
+                }
+                LinesN = _Draw_Obj.LinPos.Length;
+                if (_CurWorkRow == (LinesN - 1) && (_CurWorkCol == _Draw_Obj.CharStr[LinesN - 1].Length))
+                {
+                    AddCharInfo(PasteStr[i] == '\n' ? '\r' : PasteStr[i]);
+                }
+                else
+                {
+                    InsertCharInfo(PasteStr[i] == '\n' ? '\r' : PasteStr[i]);
+                }
+            }
+            _DrawFont = OldFont;
+            _Draw_FontCol = OldCol;
             oRTB1.Dispose();
         }
         //

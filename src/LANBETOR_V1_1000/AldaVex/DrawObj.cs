@@ -214,6 +214,82 @@ namespace AldaVex
             }
             return true;
         }
+        //复位临时变量:把编辑行按输出屏重新排成临时行,编辑行不变
+        private void Rest_RangeTmCharInfo()
+        {
+            int i, k, RowN, CharInfoLen, PosX;
+            bool WrapRow = _MulLine || (_OutDirect != 0);      //单行左移时全部字符在一行
+            CharStruct[] CharInfo, TmCharInfo;
+            CharStruct TempStr;
+            _TmLinPos = new Point[0];
+            _TmLinSize = new Size[0];
+            _TmCharStr = new String[0];
+            _TmCharInfo = new System.Collections.ArrayList();
+            _AllStrNum = 0;
+            _AllPageN = 1;                  //没有字符时为一屏
+            AddNewTmLine();
+            RowN = 0;
+            PosX = 0;
+            for (k = 0; k < _CharStr.Length; k++)
+            {
+                CharInfo = (CharStruct[])_CharInfo[k];
+                for (i = 0; i < _CharStr[k].Length; i++)
+                {
+                    TempStr = CharInfo[i];
+                    if (_CharStr[k][i] != '\r')
+                    {
+                        _AllStrNum++;
+                        //超出屏宽的字符换到下一行,每行至少一个字符
+                        if (WrapRow && _TmCharStr[RowN] != "" && PosX + TempStr.BackRect.Width > _OutScrBmpW)
+                        {
+                            AddNewTmLine();
+                            RowN++;
+                            PosX = 0;
+                        }
+                    }
+                    TempStr.BackRect.Location = new Point(PosX, 0);
+                    TempStr.RingRect.Location = new Point(PosX, 0);
+                    TempStr.DrawPos = new Point(PosX, 0);
+                    PosX += TempStr.BackRect.Width;
+                    TmCharInfo = (CharStruct[])_TmCharInfo[RowN];
+                    CharInfoLen = TmCharInfo.Length;
+                    System.Array.Resize(ref TmCharInfo, CharInfoLen + 1);
+                    TmCharInfo[CharInfoLen] = TempStr;
+                    _TmCharInfo[RowN] = TmCharInfo;
+                    _TmLinSize[RowN] = new Size(PosX, Math.Max(_TmLinSize[RowN].Height, TempStr.BackRect.Height));
+                    if (_CharStr[k][i] == '\r')         //段落结束,以"\n"保存
+                    {
+                        _TmCharStr[RowN] += "\n";
+                        if (WrapRow)
+                        {
+                            AddNewTmLine();
+                            RowN++;
+                            PosX = 0;
+                        }
+                    }
+                    else
+                    {
+                        _TmCharStr[RowN] += _CharStr[k].Substring(i, 1);
+                    }
+                }
+            }
+            //最末的空行不保留
+            if (RowN > 0 && _TmCharStr[RowN] == "")
+            {
+                DeleteTmLine();
+            }
+            for (k = 0; k < _TmLinPos.Length; k++)
+            {
+                if (_TmLinSize[k].Width == 0)       //只有换行的行,位图宽度不能为0
+                {
+                    _TmLinSize[k].Width = 1;
+                }
+                if (k > 0)
+                {
+                    _TmLinPos[k] = new Point(0, _TmLinPos[k - 1].Y + _TmLinSize[k - 1].Height + _LineSpac);
+                }
+            }
+        }
 
         //增加一个临时行
         private void AddNewTmLine()
@@ -255,7 +331,7 @@ namespace AldaVex
                         if (((_SeparRow != "") && ((_TmLinPos[xk].Y + _TmLinSize[xk].Height - RefY) > _OutScrBmpH)))
                         {                                    //分屏
                             RefY = _TmLinPos[xk].Y;
-                            _SeparRow = _SeparRow + "/;" + System.Convert.ToString(xk) + "/";
+                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(xk) + "/";
                         }
                         else                                 //不分屏
                         {
@@ -351,7 +427,7 @@ namespace AldaVex
                         if (((_SeparRow != "") && ((_TmLinPos[xk].Y + _TmLinSize[xk].Height - RefY) > _OutScrBmpH)))
                         {                                    //分屏
                             RefY = _TmLinPos[xk].Y;
-                            _SeparRow = _SeparRow + "/;" + System.Convert.ToString(xk) + "/";
+                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(xk) + "/";
                         }
                         else                                 //不分屏
                         {
@@ -683,7 +759,7 @@ namespace AldaVex
             }
             else
             {
-                if (ScrIndex > _AllPageN)   //该屏超过屏索引最大范围
+                if (ScrIndex >= _AllPageN)   //该屏超过屏索引最大范围
                 {
                     ScrIndex = 0;
                 }
