@@ -36,6 +36,12 @@ namespace AldaVex.Tests
         [Fact]
         public void ANewClickOrDrag_ClearsTheOldSelection()
         {
+            EditorHost One = new EditorHost();
+            One.Type("abcdef");
+            One.Drag(One.BeforeChar(0, 1), One.BeforeChar(0, 4));
+            One.Click(One.BeforeChar(0, 5));
+            Assert.DoesNotContain(1, Selected(One, 0));
+
             EditorHost e = new EditorHost();
             e.Type("ab\rcd\ref");
             e.Drag(e.BeforeChar(0, 1), e.BeforeChar(2, 1));

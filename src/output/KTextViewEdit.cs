@@ -1271,8 +1271,6 @@ namespace AldaVex
         private void AddCharInfo(Char AddChar)
         {
             int CharInfoLen;
-            int AddX = 0;
-            int AddY = 0;
             DrawObj.CharStruct[] CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow];
             DrawObj.CharStruct TempStr;
             //
@@ -1283,15 +1281,8 @@ namespace AldaVex
             TempStr.Char_Font = _DrawFont;
             //
             CharInfoLen = CharInfo.Length;
-            //求新字符坐标
-            if (CharInfoLen > 0)
-            {
-                TempStr.BackRect = new System.Drawing.Rectangle(CharInfo[CharInfoLen - 1].BackRect.Right, 0, 0, 0);
-            }
-            else
-            {
-                TempStr.BackRect = new System.Drawing.Rectangle(0, 0, 0, 0);
-            }
+            //新字符接在最末字符之后
+            TempStr.BackRect = new System.Drawing.Rectangle(CharInfoLen > 0 ? CharInfo[CharInfoLen - 1].BackRect.Right : 0, 0, 0, 0);
             MeasureCharInfo(ref TempStr, Convert.ToString(AddChar));
             //超出行宽时换到新行
             if (CharInfoLen > 0 && AddChar != '\r' && TempStr.BackRect.Right > _LineWidth)
@@ -1326,34 +1317,14 @@ namespace AldaVex
                 _CurWorkCol = 0;
                 _Draw_Obj.LinPos[_CurWorkRow] = new Point(0, _Draw_Obj.LinPos[_CurWorkRow - 1].Y + _Draw_Obj.LinSize[_CurWorkRow - 1].Height + _Draw_Obj.LineSpac);
                 _Draw_Obj.LinSize[_CurWorkRow] = new Size(0, _CurFont_CartH);
-                TempStr.RingRect.Offset(-TempStr.BackRect.Left, 0);
-                TempStr.BackRect.Offset(-TempStr.BackRect.Left, 0);
             }
-            //
-            _Draw_Caret.Caret_X = _Draw_ClientRec.Left + TempStr.BackRect.Right;
-            _Draw_Caret.Caret_Y = _Draw_ClientRec.Top + _Draw_Obj.LinPos[_CurWorkRow].Y + TempStr.BackRect.Top - _CurViewPos.Y;
-            _Draw_Caret.Caret_Height = TempStr.BackRect.Height;
-            //
-            if (TempStr.PosSat == 0)
-            {
-                AddY = Convert.ToInt32((_Draw_Obj.LinSize[_CurWorkRow].Height - TempStr.BackRect.Height) * VerAlig_But);
-                _Draw_Caret.Caret_Y += AddY;
-            }
-            //
-            if (_Draw_Obj.LinSat == 1)
-            {
-                AddX = (_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width) / 2;
-            }
-            else if (_Draw_Obj.LinSat == 2)
-            {
-                AddX = _LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width;
-            }
-            _Draw_Caret.Caret_X += AddX;
             if (_CurSelSat > 0)
             {
                 _CurSelSat = 0;
                 _CurSelSatOld = 0;
             }
+            //先定光标,滚动时DrawLineString会移动它
+            SetCaretPosByRowCol();
             //
             DrawLineString(_Draw_Obj.CharStr[_CurWorkRow], (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow]);
         }
@@ -1794,9 +1765,8 @@ namespace AldaVex
         //从CurRow行起重新分行: '\r'结束一行,超出行宽的字符换到下一行
         private void Rest_RangeCharInfo(int CurRow)
         {
-            int i, k, CharInfoLen, RowN, RowEnd;
+            int i, k, CharInfoLen, RowN, RowEnd, RowH;
             int PosX = 0;
-            int RowH = 0;
             String AllStr = "";
             DrawObj.CharStruct[] AllInfo = new DrawObj.CharStruct[0];
             DrawObj.CharStruct[] CharInfo;
