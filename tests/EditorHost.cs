@@ -138,8 +138,6 @@ namespace AldaVex.Tests
             }
             Xunit.Assert.True(n == 1 || Obj.CharStr[n - 2].EndsWith("\r") || Obj.CharStr[n - 1] != "", "empty last row after a wrapped row");
         }
-
-        public new void Dispose() { HostForm.Dispose(); }
     }
 
     public static class Pixels
