@@ -68,6 +68,15 @@ namespace AldaVex.Tests
             e.Type("\r");
             Assert.Equal("A\r", e.Obj.CharStr[0]);
             e.AssertLaidOut();
+            e.Drag(e.BeforeChar(1, 0), e.BeforeChar(1, 2));
+            e.Key(Keys.Delete);
+            e.Click(e.BeforeChar(2, 1));
+            string Text = string.Concat(e.Obj.CharStr);
+            int At = e.Obj.CharStr[0].Length + e.Obj.CharStr[1].Length + 1;
+            e.HostForm.ClientSize = new Size(620, 300);         // a resize keeps the rows at the screen width, and the caret
+            e.Type("y");
+            Assert.Equal(Text.Insert(At, "y"), string.Concat(e.Obj.CharStr));
+            e.AssertLaidOut();
         }
 
         [Fact]
@@ -123,6 +132,13 @@ namespace AldaVex.Tests
             r.Drag(r.BeforeChar(0, 0), r.BeforeChar(1, 0));    // up to a row's start
             r.Key(Keys.Delete);
             Assert.Equal("ef", r.Text0);
+
+            EditorHost w = new EditorHost();
+            w.Type("ab\rde\rfg");
+            w.Drag(w.BeforeChar(1, 0), w.BeforeChar(2, 0));
+            w.Item("toolStripButton4").PerformClick();        // bold: the selection becomes the whole row "de\r"
+            w.Key(Keys.Delete);
+            Assert.Equal("ab\r|\r|fg", w.Text0);             // the row's break stays
         }
 
         [Fact]

@@ -46,14 +46,19 @@ namespace AldaVex.Tests
             foreach (int w in Widths(e.Obj)) Width += w;
             Assert.True(Width > 2 * 256);
             Bitmap All = null, Scr = null;
-            Assert.True(e.Obj.GetAllBmpInfo(ref All));
+            ArrayList Pos = new ArrayList();
+            Assert.True(e.Obj.GetAllBmpInfo(ref All, ref Pos));
             Assert.Equal(new Size(Width, 64), All.Size);
-            Assert.Equal(Width / 256, e.Obj.AllPageN);
+            Assert.NotEqual(0, Width % 256);
+            Assert.Equal(Width / 256 + 1, e.Obj.AllPageN);      // the last, partial screen counts too
             Assert.Equal(13, e.Obj.AllStrNum);
             e.Obj.GetScrBmpInfo(ref Scr, 1);
             Assert.Equal(new Size(256, 64), Scr.Size);
             Assert.True(Pixels.Lit(Scr, new Rectangle(0, 0, 256, 64)) > 100);
             SameAs(Scr, All, new Point(256, 0));
+            e.Obj.GetScrBmpInfo(ref Scr, Width / 256);
+            Assert.True(Pixels.Lit(Scr, new Rectangle(0, 0, Width % 256, 64)) > 50);
+            SameAs(Scr, All, new Point(Width / 256 * 256, 0));
         }
 
         [Fact]
@@ -129,6 +134,10 @@ namespace AldaVex.Tests
             Assert.True(e.Obj.LinPos[Last].Y + e.Obj.LinSize[Last].Height > 64);
             Assert.Equal(e.Obj.LinPos[Last].Y + e.Obj.LinSize[Last].Height, All.Height);
             Assert.Equal(256, All.Width);
+            Assert.Equal(2, e.Obj.AllPageN);                    // the rows below the first screen get a second
+            Bitmap Second = null;
+            e.Obj.GetScrBmpInfo(ref Second, 1);
+            SameAs(Second, All, new Point(0, 64));
             Rectangle LastRow = new Rectangle(0, e.Obj.LinPos[Last].Y, 256, e.Obj.LinSize[Last].Height);
             int w = e.Obj.LinSize[Last].Width;
             Assert.True(Pixels.Lit(All, new Rectangle(0, LastRow.Y, w, LastRow.Height)) > 10);

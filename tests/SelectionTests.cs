@@ -91,6 +91,8 @@ namespace AldaVex.Tests
             e.Type("\u0016");
             Assert.Equal("cdabbcx", e.Text0);
             Assert.Equal(Color.Red, e.Row(0)[2].Char_Col);
+            e.Type("\u0018");                               // Ctrl+X with nothing selected cuts nothing
+            Assert.Equal("cdabbcx", e.Text0);
             e.AssertLaidOut();
         }
 

@@ -576,7 +576,7 @@ namespace AldaVex
                         {
                             CopySelString();
                         }
-                        if (LinesN > 1 || _Draw_Obj.CharStr[0].Length > 0)
+                        if (_CurSelSat > 0 && (LinesN > 1 || _Draw_Obj.CharStr[0].Length > 0))
                         {
                             DelCharInfo(0);
                             OutScrBmp();
@@ -1063,6 +1063,7 @@ namespace AldaVex
             if(StrInfoChange != null)
             {
                 Bitmap ScrBmp = new Bitmap(_Draw_Obj.OutScrBmpW, _Draw_Obj.OutScrBmpH);
+                ScrBmp.Dispose();           //GetScrBmpInfo换成新的位图
                 _Draw_Obj.GetScrBmpInfo(ref ScrBmp, _CurScrIndex);
                 StrInfoChange(ScrBmp);
 
@@ -1241,8 +1242,14 @@ namespace AldaVex
             _Draw_DrawRec = new Rectangle(_Draw_ClientRec.X, _Draw_ClientRec.Y, _Draw_ClientRec.Width, _Draw_ClientRec.Height);
             //
             _LineWidth = _Draw_ClientRec.Width - 5; //BorderPix
+            if (_Draw_Obj.OutScrBmpW < _LineWidth)
+            {
+                _LineWidth = _Draw_Obj.OutScrBmpW;
+            }
             _ViewWidth = _LineWidth;
             //
+            _Draw_DrawBuf.Dispose();
+            _Draw_ViewBuf.Dispose();
             _Draw_DrawBuf = new System.Drawing.Bitmap(_LineWidth, _Draw_ClientRec.Height);
             _Draw_DrawBuf.MakeTransparent(System.Drawing.Color.Black);
             _Draw_ViewBuf = new System.Drawing.Bitmap(_Draw_ClientRec.Width, _Draw_ClientRec.Height);
@@ -1255,7 +1262,10 @@ namespace AldaVex
             g.Dispose();
             //
             Rest_RangeCharInfo(0);
-            ComputerCaretPos();
+            if (_CurSelSat > 0)
+            {
+                ComputerCaretPos();
+            }
             DrawAllString(0);
             Draw_ViewByCurViewPos();
         }
@@ -1440,7 +1450,7 @@ namespace AldaVex
                     j = Math.Max(_CurEndCol, _CurWorkCol);
                     CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow];
                     CharInfoLen = CharInfo.Length;
-                    if (j - i == CharInfoLen && _Draw_Obj.CharStr[_CurWorkRow].Substring(CharInfoLen - 1, 1) != "\n")
+                    if (j - i == CharInfoLen && _Draw_Obj.CharStr[_CurWorkRow].Substring(CharInfoLen - 1, 1) != "\r")
                     {
                         if (_CurWorkRow > 0 && _CurWorkRow != LineRowNum)
                         {
@@ -1843,7 +1853,8 @@ namespace AldaVex
         //
         private void MeasureCharInfo(ref DrawObj.CharStruct MChar, String StrChar)
         {
-            int LineH = Convert.ToInt32(MChar.Char_Font.SizeInPoints * this.CreateGraphics().DpiX / 72);
+            Graphics MeasureGG = this.CreateGraphics();
+            int LineH = Convert.ToInt32(MChar.Char_Font.SizeInPoints * MeasureGG.DpiX / 72);
             if (StrChar == "\r")
             {
                 MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, 0, LineH);
@@ -1851,7 +1862,7 @@ namespace AldaVex
             }
             else
             {
-                Size tmpS0 = TextRenderer.MeasureText(this.CreateGraphics(), StrChar, MChar.Char_Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
+                Size tmpS0 = TextRenderer.MeasureText(MeasureGG, StrChar, MChar.Char_Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
                 if (MChar.Char_Font.GdiVerticalFont && (Convert.ToChar(StrChar) >= 0x4e00 && Convert.ToChar(StrChar) <= 0x9fa5))
                 {
                     MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, Convert.ToInt32(tmpS0.Height), Convert.ToInt32(tmpS0.Width));
@@ -1864,6 +1875,7 @@ namespace AldaVex
                 MChar.BackRect.Width = MChar.BackRect.Width + _CurWordSpac;
             }
             MChar.WordSpace = _CurWordSpac;
+            MeasureGG.Dispose();
         }
         //
         private void DrawAllString(int CurRowN)
@@ -1990,6 +2002,7 @@ namespace AldaVex
                             tSourR.Offset(_LineWidth - _Draw_Obj.LinSize[iSCN].Width, 0);
                         }
                         oGG.DrawImage(oO, tSourR, new Rectangle(0, 0, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height), GraphicsUnit.Pixel);
+                        oO.Dispose();
                     }
                 }
             }
@@ -2749,6 +2762,7 @@ namespace AldaVex
                             tSourR.Offset(_LineWidth - _Draw_Obj.LinSize[iSCN].Width, 0);
                         }
                         Draw_DrawBufGG.DrawImage(oO, tSourR, new Rectangle(0, 0, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height), GraphicsUnit.Pixel);
+                        oO.Dispose();
                     }
                 }
             }
@@ -3172,7 +3186,9 @@ namespace AldaVex
         private void SysFontNameCmb_SelectedIndexChanged(object sender, EventArgs e)
         {
             _DrawFont = new System.Drawing.Font(SysFontNameCmb.SelectedItem.ToString(),_DrawFont.Size, _DrawFont.Style);
-            _CurFont_CartH = Convert.ToInt32((_DrawFont.SizeInPoints * this.CreateGraphics().DpiX / 72));
+            Graphics FontGG = this.CreateGraphics();
+            _CurFont_CartH = Convert.ToInt32((_DrawFont.SizeInPoints * FontGG.DpiX / 72));
+            FontGG.Dispose();
             if (_RefCharInfo)
             {
                 DrawObj.CharStruct[] CharStructs;
@@ -3257,7 +3273,9 @@ namespace AldaVex
         private void SelFontSize_SelectedIndexChanged(object sender, EventArgs e)
         {
             _DrawFont = new Font(_DrawFont.Name, Convert.ToSingle(SelFontSize.SelectedItem), _DrawFont.Style);
-            _CurFont_CartH = Convert.ToInt32((_DrawFont.SizeInPoints * this.CreateGraphics().DpiX / 72));            
+            Graphics FontGG = this.CreateGraphics();
+            _CurFont_CartH = Convert.ToInt32((_DrawFont.SizeInPoints * FontGG.DpiX / 72));
+            FontGG.Dispose();
             if (_RefCharInfo)
             {
                 DrawObj.CharStruct[] CharStructs;

@@ -379,7 +379,7 @@ namespace AldaVex
                     OutScrY = _TmLinPos[PosNums-1].Y+_TmLinSize[PosNums-1].Height;
                     if (OutScrY < _OutScrBmpH)
                         OutScrY = _OutScrBmpH;
-                    _AllPageN = OutScrY / _OutScrBmpH;
+                    _AllPageN = (OutScrY + _OutScrBmpH - 1) / _OutScrBmpH;     //最后不满一屏也算一屏
                 }
             }
             else                                    //不能多行
@@ -390,7 +390,7 @@ namespace AldaVex
                     OutScrX = _OutScrBmpW;
                     if (_TmLinSize[0].Width > OutScrX)
                         OutScrX = _TmLinSize[0].Width;
-                    _AllPageN =OutScrX/_OutScrBmpW;
+                    _AllPageN =(OutScrX+_OutScrBmpW-1)/_OutScrBmpW;     //最后不满一屏也算一屏
                 }
                 else                    //竖向滚动，横向不变
                 {
@@ -456,7 +456,7 @@ namespace AldaVex
                     OutScrY = _TmLinPos[PosNums-1].Y+_TmLinSize[PosNums-1].Height;
                     if (OutScrY < _OutScrBmpH)
                         OutScrY = _OutScrBmpH;
-                    _AllPageN = OutScrY / _OutScrBmpH;
+                    _AllPageN = (OutScrY + _OutScrBmpH - 1) / _OutScrBmpH;     //最后不满一屏也算一屏
                 }
             }
             else                                    //不能多行
@@ -467,7 +467,7 @@ namespace AldaVex
                     OutScrX = _OutScrBmpW;
                     if (_TmLinSize[0].Width > OutScrX)
                         OutScrX = _TmLinSize[0].Width;
-                    _AllPageN =OutScrX/_OutScrBmpW;
+                    _AllPageN =(OutScrX+_OutScrBmpW-1)/_OutScrBmpW;     //最后不满一屏也算一屏
                 }
                 else                    //竖向滚动，横向不变
                 {
@@ -747,6 +747,7 @@ namespace AldaVex
         {
             //临时位图,就是完整的一屏
             System.Drawing.Bitmap TmpBmp = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
+            TmpBmp.Dispose();                       //DrawAllBmpInfo换成新的位图
             DrawAllBmpInfo(ref TmpBmp);
             //目标位图，长宽及底色变换
             BmpInfo = new System.Drawing.Bitmap(_OutScrBmpW,_OutScrBmpH);
@@ -755,6 +756,7 @@ namespace AldaVex
             if (_AllStrNum == 0)	//0长度直接返回
             {
                 MyGraphics.Dispose();
+                TmpBmp.Dispose();
                 return true;
             }
             else
@@ -854,6 +856,7 @@ namespace AldaVex
                                 TmLinBmp.Dispose();
                             }
                         }
+                        MyGraphics.Dispose();
                     }
                     else                //不是分屏
                     {
@@ -1008,6 +1011,7 @@ namespace AldaVex
                                                             System.Drawing.GraphicsUnit.Pixel);
                             TmLinBmp.Dispose();
                         }
+                        MyGraphics.Dispose();
                     }
                 }
             }
@@ -1072,6 +1076,7 @@ namespace AldaVex
                                 TmLinBmp.Dispose();
                             }
                         }
+                        MyGraphics.Dispose();
                     }
                     else                //不是分屏
                     {
