@@ -1062,8 +1062,7 @@ namespace AldaVex
         {
             if(StrInfoChange != null)
             {
-                Bitmap ScrBmp = new Bitmap(_Draw_Obj.OutScrBmpW, _Draw_Obj.OutScrBmpH);
-                ScrBmp.Dispose();           //GetScrBmpInfo换成新的位图
+                Bitmap ScrBmp = null;       //GetScrBmpInfo生成
                 _Draw_Obj.GetScrBmpInfo(ref ScrBmp, _CurScrIndex);
                 StrInfoChange(ScrBmp);
 

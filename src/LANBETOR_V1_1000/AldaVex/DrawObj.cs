@@ -746,8 +746,7 @@ namespace AldaVex
         private bool DrawScrBmpInfo(ref System.Drawing.Bitmap BmpInfo, int ScrIndex)
         {
             //临时位图,就是完整的一屏
-            System.Drawing.Bitmap TmpBmp = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
-            TmpBmp.Dispose();                       //DrawAllBmpInfo换成新的位图
+            System.Drawing.Bitmap TmpBmp = null;    //DrawAllBmpInfo生成
             DrawAllBmpInfo(ref TmpBmp);
             //目标位图，长宽及底色变换
             BmpInfo = new System.Drawing.Bitmap(_OutScrBmpW,_OutScrBmpH);
