@@ -209,8 +209,7 @@ namespace AldaVex
             }
             else
             {
-                System.Drawing.Size OutScrSize = new Size();
-                OutScrSize = ComputerPageN();
+                ComputerPageN();
             }
             return true;
         }
@@ -318,7 +317,7 @@ namespace AldaVex
             int OutScrX, OutScrY;
             if (_MulLine) //目标是多行
             {
-                int xk;
+                int k;
                 int PosNums = _TmLinPos.Length;
                 if (_OutSeparScr)                       //是分屏
                 {
@@ -326,20 +325,20 @@ namespace AldaVex
                     _SeparRow = "";
                     int RefY = 0;
                     //先判断分屏情况
-                    for (xk = 0; xk < PosNums; xk++)
+                    for (k = 0; k < PosNums; k++)
                     {
-                        if (((_SeparRow != "") && ((_TmLinPos[xk].Y + _TmLinSize[xk].Height - RefY) > _OutScrBmpH)))
+                        if (((_SeparRow != "") && ((_TmLinPos[k].Y + _TmLinSize[k].Height - RefY) > _OutScrBmpH)))
                         {                                    //分屏
-                            RefY = _TmLinPos[xk].Y;
-                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(xk) + "/";
+                            RefY = _TmLinPos[k].Y;
+                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(k) + "/";
                         }
                         else                                 //不分屏
                         {
-                            _SeparRow = _SeparRow + System.Convert.ToString(xk) + "/";
+                            _SeparRow = _SeparRow + System.Convert.ToString(k) + "/";
                         }                        
                     }
-                    string[] LEDSta = _SeparRow.Split(';');
-                    _AllPageN = LEDSta.Length;
+                    string[] ScrRows = _SeparRow.Split(';');
+                    _AllPageN = ScrRows.Length;
                     //计算屏的两个大小
                     if (_OutDirect == 0)     //横向滚动，竖向不变
                     {
@@ -352,23 +351,23 @@ namespace AldaVex
                         OutScrY = _AllPageN * _OutScrBmpH;
                     }
                     //此时在分屏状态下的各屏的位置计算
-                    for (xk = 0; xk < _AllPageN; xk++)
+                    for (k = 0; k < _AllPageN; k++)
                     {
-                        string[] G_Buff1 = LEDSta[xk].Split('/');
-                        if (G_Buff1[G_Buff1.Length - 1] == "")
-                            System.Array.Resize(ref G_Buff1, G_Buff1.Length - 1);
-                        int i_RowIndex1 = System.Convert.ToInt32(G_Buff1[0]);
-                        int i_RowIndex2 = System.Convert.ToInt32(G_Buff1[G_Buff1.Length - 1]);
-                        int LatestPos1 = 0;
-                        for (int j = i_RowIndex1; j <= i_RowIndex2; j++)
+                        string[] Rows = ScrRows[k].Split('/');
+                        if (Rows[Rows.Length - 1] == "")
+                            System.Array.Resize(ref Rows, Rows.Length - 1);
+                        int FirstRow = System.Convert.ToInt32(Rows[0]);
+                        int LastRow = System.Convert.ToInt32(Rows[Rows.Length - 1]);
+                        int CharNums = 0;
+                        for (int j = FirstRow; j <= LastRow; j++)
                         {
                             int length = _TmCharStr[j].Length;
-                            LatestPos1 += length;
+                            CharNums += length;
                             if (_TmCharStr[j].Substring(length - 1, 1) == "\n")
-                                LatestPos1--;
+                                CharNums--;
                         }
-                        System.Drawing.Rectangle[] PosInfo1 = new Rectangle[LatestPos1];
-                        PosInfo.Add(PosInfo1);
+                        System.Drawing.Rectangle[] ScrPos = new Rectangle[CharNums];
+                        PosInfo.Add(ScrPos);
                     }
                     
                 }
@@ -398,15 +397,14 @@ namespace AldaVex
                     OutScrX = _OutScrBmpW;   
                     _AllPageN = _TmLinPos.Length;
                     //存储此时的位置信息
-                    for (int xk = 0; xk < _AllPageN; xk++)
+                    for (int k = 0; k < _AllPageN; k++)
                     {
-                        System.Drawing.Rectangle[] PosInfo1 = new Rectangle[_TmCharStr[xk].Length];
-                        PosInfo.Add(PosInfo1);
+                        System.Drawing.Rectangle[] ScrPos = new Rectangle[_TmCharStr[k].Length];
+                        PosInfo.Add(ScrPos);
                     }
                 }
             }
-            System.Drawing.Size OutScrSize = new Size(OutScrX, OutScrY);
-            return OutScrSize;
+            return new Size(OutScrX, OutScrY);
         }
         //计算总页数(不要求保存位置信息)
         private System.Drawing.Size ComputerPageN()
@@ -414,7 +412,7 @@ namespace AldaVex
             int OutScrX, OutScrY;
             if (_MulLine) //目标是多行
             {
-                int xk;
+                int k;
                 int PosNums = _TmLinPos.Length;
                 if (_OutSeparScr)                       //是分屏
                 {
@@ -422,20 +420,20 @@ namespace AldaVex
                     _SeparRow = "";
                     int RefY = 0;
                     //先判断分屏情况
-                    for (xk = 0; xk < PosNums; xk++)
+                    for (k = 0; k < PosNums; k++)
                     {
-                        if (((_SeparRow != "") && ((_TmLinPos[xk].Y + _TmLinSize[xk].Height - RefY) > _OutScrBmpH)))
+                        if (((_SeparRow != "") && ((_TmLinPos[k].Y + _TmLinSize[k].Height - RefY) > _OutScrBmpH)))
                         {                                    //分屏
-                            RefY = _TmLinPos[xk].Y;
-                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(xk) + "/";
+                            RefY = _TmLinPos[k].Y;
+                            _SeparRow = _SeparRow + ";" + System.Convert.ToString(k) + "/";
                         }
                         else                                 //不分屏
                         {
-                            _SeparRow = _SeparRow + System.Convert.ToString(xk) + "/";
+                            _SeparRow = _SeparRow + System.Convert.ToString(k) + "/";
                         }                        
                     }
-                    string[] LEDSta = _SeparRow.Split(';');
-                    _AllPageN = LEDSta.Length;
+                    string[] ScrRows = _SeparRow.Split(';');
+                    _AllPageN = ScrRows.Length;
                     //计算屏的两个大小
                     if (_OutDirect == 0)     //横向滚动，竖向不变
                     {
@@ -476,8 +474,7 @@ namespace AldaVex
                     _AllPageN = _TmLinPos.Length;
                 }
             }
-            System.Drawing.Size OutScrSize = new Size(OutScrX, OutScrY);
-            return OutScrSize;
+            return new Size(OutScrX, OutScrY);
         }
         //此方法绘制一行的图像，要求传出此行的位置数组
         //行的宽和高最好比给出的要大，避免有些字的顶部或底部显示不全
@@ -528,7 +525,7 @@ namespace AldaVex
                         DrawPos.Y = CharInfo[k].DrawPos.Y;
     
                 Char_Col = CharInfo[k].Char_Col;
-                if (CharInfo[k].Char_Font.GdiVerticalFont && (System.Convert.ToChar(Line.Substring(k, 1)) >= 0x4E00) && (System.Convert.ToChar(Line.Substring(k, 1)) <= 0x9FA5))
+                if (CharInfo[k].Char_Font.GdiVerticalFont && (Line[k] >= 0x4E00) && (Line[k] <= 0x9FA5))
                 {
                     MyGraphics.TranslateTransform(DrawPos.X + CharInfo[k].RingRect.Width/2, DrawPos.Y + CharInfo[k].RingRect.Height/2);		  //转换坐标系绘图,由于坐标系转换,X和Y是反的
                     MyGraphics.RotateTransform(-90);			//逆时针旋转90度
@@ -586,7 +583,7 @@ namespace AldaVex
                         DrawPos.Y = CharInfo[k].DrawPos.Y;
     
                 Char_Col = CharInfo[k].Char_Col;
-                if (CharInfo[k].Char_Font.GdiVerticalFont && (System.Convert.ToChar(Line.Substring(k, 1)) >= 0x4E00) && (System.Convert.ToChar(Line.Substring(k, 1)) <= 0x9FA5))
+                if (CharInfo[k].Char_Font.GdiVerticalFont && (Line[k] >= 0x4E00) && (Line[k] <= 0x9FA5))
                 {
                     MyGraphics.TranslateTransform(DrawPos.X + CharInfo[k].RingRect.Width/2, DrawPos.Y + CharInfo[k].RingRect.Height/2);		  //转换坐标系绘图,由于坐标系转换,X和Y是反的
                     MyGraphics.RotateTransform(-90);			//逆时针旋转90度
@@ -604,38 +601,38 @@ namespace AldaVex
         }
 
         //将目标多行合并
-        private System.Drawing.Bitmap DrawMulLinStr(string LineN, ref System.Drawing.Rectangle[] LinRec)
+        private System.Drawing.Bitmap DrawMulLinStr(string RowList, ref System.Drawing.Rectangle[] LinRec)
         {
             //行的范围
-            int i_RowNums, i_RowIndex1, i_RowIndex2,RowTalHei,MOVE_HEIGHT;
+            int RowNums, FirstRow, LastRow,RowTalHei,MoveHei;
             //生成临时位图
             System.Drawing.Bitmap TmBmp = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
             System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(TmBmp);
             MyGraphics.Clear(Color.Black);//将底色去掉
             //处理行信息
-            string[] G_Buff = LineN.Split('/');
-            if (G_Buff[G_Buff.Length-1] == "")
-                System.Array.Resize(ref G_Buff, G_Buff.Length-1);
-            i_RowNums = G_Buff.Length;
-            i_RowIndex1 = System.Convert.ToInt32(G_Buff[0]);
-            i_RowIndex2 = System.Convert.ToInt32(G_Buff[i_RowNums - 1]);
+            string[] Rows = RowList.Split('/');
+            if (Rows[Rows.Length-1] == "")
+                System.Array.Resize(ref Rows, Rows.Length-1);
+            RowNums = Rows.Length;
+            FirstRow = System.Convert.ToInt32(Rows[0]);
+            LastRow = System.Convert.ToInt32(Rows[RowNums - 1]);
             //计算偏移之前的总高度  
-            RowTalHei = _TmLinPos[i_RowIndex2].Y+_TmLinSize[i_RowIndex2].Height - _TmLinPos[i_RowIndex1].Y;
+            RowTalHei = _TmLinPos[LastRow].Y+_TmLinSize[LastRow].Height - _TmLinPos[FirstRow].Y;
             //计算偏移位置
-            MOVE_HEIGHT = 0;
+            MoveHei = 0;
             if (_RowScrSat == 0)
             {
             }
             else if (_RowScrSat == 1)
-                MOVE_HEIGHT = (_OutScrBmpH - RowTalHei) / 2;
+                MoveHei = (_OutScrBmpH - RowTalHei) / 2;
             else if (_RowScrSat == 2)
-                MOVE_HEIGHT = _OutScrBmpH - RowTalHei;
+                MoveHei = _OutScrBmpH - RowTalHei;
             //图像部分
             System.Drawing.Bitmap TmLinBmp;
             //位图坐标
             int SourCoordX, SourCoordY, DestCoordX, DestCoordY, DestCutWid, DestCutHei;
             int LastRec = 0;                //最后一个矩形框
-            for (int k = i_RowIndex1; k <= i_RowIndex2; k++)
+            for (int k = FirstRow; k <= LastRow; k++)
             {
                 if (_TmCharStr[k] == "")        //空行除外
                     continue;
@@ -652,7 +649,7 @@ namespace AldaVex
                 else if (_LinSat == 2)
                     DestCoordX += _OutScrBmpW - _TmLinSize[k].Width;
                 //放置好准备贴的图
-                DestCoordY += MOVE_HEIGHT + _TmLinPos[k].Y - _TmLinPos[i_RowIndex1].Y;
+                DestCoordY += MoveHei + _TmLinPos[k].Y - _TmLinPos[FirstRow].Y;
                     
                 //这里处理矩形框的横向偏移
                 int StartRec = LastRec;
@@ -683,37 +680,37 @@ namespace AldaVex
             return TmBmp;
         }
         //不保存位置信息
-        private System.Drawing.Bitmap DrawMulLinStr(string LineN)
+        private System.Drawing.Bitmap DrawMulLinStr(string RowList)
         {
             //行的范围
-            int i_RowNums, i_RowIndex1, i_RowIndex2, RowTalHei, MOVE_HEIGHT;
+            int RowNums, FirstRow, LastRow, RowTalHei, MoveHei;
             //生成临时位图
             System.Drawing.Bitmap TmBmp = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
             System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(TmBmp);
             MyGraphics.Clear(Color.Black);//将底色去掉
             //处理行信息
-            string[] G_Buff = LineN.Split('/');
-            if (G_Buff[G_Buff.Length-1] == "")
-                System.Array.Resize(ref G_Buff, G_Buff.Length-1);
-            i_RowNums = G_Buff.Length;
-            i_RowIndex1 = System.Convert.ToInt32(G_Buff[0]);
-            i_RowIndex2 = System.Convert.ToInt32(G_Buff[i_RowNums - 1]);
+            string[] Rows = RowList.Split('/');
+            if (Rows[Rows.Length-1] == "")
+                System.Array.Resize(ref Rows, Rows.Length-1);
+            RowNums = Rows.Length;
+            FirstRow = System.Convert.ToInt32(Rows[0]);
+            LastRow = System.Convert.ToInt32(Rows[RowNums - 1]);
             //计算偏移之前的总高度  
-            RowTalHei = _TmLinPos[i_RowIndex2].Y + _TmLinSize[i_RowIndex2].Height - _TmLinPos[i_RowIndex1].Y;
+            RowTalHei = _TmLinPos[LastRow].Y + _TmLinSize[LastRow].Height - _TmLinPos[FirstRow].Y;
             //计算偏移位置
-            MOVE_HEIGHT = 0;
+            MoveHei = 0;
             if (_RowScrSat == 0)
             {
             }
             else if (_RowScrSat == 1)
-                MOVE_HEIGHT = (_OutScrBmpH - RowTalHei) / 2;
+                MoveHei = (_OutScrBmpH - RowTalHei) / 2;
             else if (_RowScrSat == 2)
-                MOVE_HEIGHT = _OutScrBmpH - RowTalHei;
+                MoveHei = _OutScrBmpH - RowTalHei;
             //图像部分
             System.Drawing.Bitmap TmLinBmp;
             //位图坐标
             int SourCoordX, SourCoordY, DestCoordX, DestCoordY, DestCutWid, DestCutHei;
-            for (int k = i_RowIndex1; k <= i_RowIndex2; k++)
+            for (int k = FirstRow; k <= LastRow; k++)
             {
                 if (_TmCharStr[k] == "")        //空行除外
                     continue;
@@ -730,7 +727,7 @@ namespace AldaVex
                 else if (_LinSat == 2)
                     DestCoordX += _OutScrBmpW - _TmLinSize[k].Width;
                 //放置好准备贴的图
-                DestCoordY += MOVE_HEIGHT + _TmLinPos[k].Y - _TmLinPos[i_RowIndex1].Y;
+                DestCoordY += MoveHei + _TmLinPos[k].Y - _TmLinPos[FirstRow].Y;
                 //贴图
                 MyGraphics.DrawImage(TmLinBmp, new System.Drawing.Rectangle(DestCoordX, DestCoordY, DestCutWid, DestCutHei),
                                                 new System.Drawing.Rectangle(SourCoordX, SourCoordY, DestCutWid, DestCutHei),
@@ -785,7 +782,7 @@ namespace AldaVex
                     else
                         yRef = ScrIndex * _OutScrBmpH;
                 }
-                //从已画好的TmBmp兀里复制目标图像
+                //从已画好的TmpBmp里复制目标图像
                 MyGraphics.DrawImage(TmpBmp, new System.Drawing.Rectangle(0, 0, _OutScrBmpW, _OutScrBmpH),
                                                 new System.Drawing.Rectangle(xRef, yRef, _OutScrBmpW, _OutScrBmpH),
                                                 System.Drawing.GraphicsUnit.Pixel);
@@ -804,16 +801,15 @@ namespace AldaVex
             if (_AllStrNum == 0)	//0长度直接返回
             {
                 BmpInfo = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
-                System.Drawing.Graphics G_Graphics = System.Drawing.Graphics.FromImage(BmpInfo);
-                G_Graphics.Clear(Color.Black);//将底色去掉
-                G_Graphics.Dispose();
+                System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(BmpInfo);
+                MyGraphics.Clear(Color.Black);//将底色去掉
+                MyGraphics.Dispose();
                 return true;
             }
             //先判行的个数
             else
             {
-                System.Drawing.Size OutScrSize = new Size();
-                OutScrSize = ComputerPageN(ref PosInfo);
+                System.Drawing.Size OutScrSize = ComputerPageN(ref PosInfo);
                 //重新计算总屏的大小
                 BmpInfo = new System.Drawing.Bitmap(OutScrSize.Width, OutScrSize.Height);
                 System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(BmpInfo);
@@ -824,16 +820,16 @@ namespace AldaVex
                 {
                     if (_OutSeparScr)                       //是分屏
                     {
-                        string[] G_Buff = _SeparRow.Split(';');
-                        int npj = G_Buff.Length;
+                        string[] ScrRows = _SeparRow.Split(';');
+                        int ScrNums = ScrRows.Length;
                         //准备分屏之后的合并
                         if (_OutDirect == 0)     //横向排列
                         {
-                            for (int k = 0; k < npj; k++)
+                            for (int k = 0; k < ScrNums; k++)
                             {
                                 System.Drawing.Rectangle[] TempPos = (System.Drawing.Rectangle[])PosInfo[k];
                                 //绘制显示矩阵
-                                TmLinBmp = DrawMulLinStr(G_Buff[k],ref TempPos);
+                                TmLinBmp = DrawMulLinStr(ScrRows[k],ref TempPos);
                                 //贴图
                                 MyGraphics.DrawImage(TmLinBmp, new System.Drawing.Rectangle(k*_OutScrBmpW, 0, _OutScrBmpW, _OutScrBmpH),
                                                                 new System.Drawing.Rectangle(0, 0, _OutScrBmpW, _OutScrBmpH),
@@ -843,11 +839,11 @@ namespace AldaVex
                         }
                         else                    //纵向排列
                         {
-                            for (int k = 0; k < npj; k++)
+                            for (int k = 0; k < ScrNums; k++)
                             {
                                 System.Drawing.Rectangle[] TempPos = (System.Drawing.Rectangle[])PosInfo[k];
                                 //绘制显示矩阵
-                                TmLinBmp = DrawMulLinStr(G_Buff[k],ref TempPos);
+                                TmLinBmp = DrawMulLinStr(ScrRows[k],ref TempPos);
                                 //贴图
                                 MyGraphics.DrawImage(TmLinBmp, new System.Drawing.Rectangle(0, k*_OutScrBmpH, _OutScrBmpW, _OutScrBmpH),
                                                                 new System.Drawing.Rectangle(0, 0, _OutScrBmpW, _OutScrBmpH),
@@ -859,8 +855,8 @@ namespace AldaVex
                     }
                     else                //不是分屏
                     {
-                        int xj = _TmLinPos.Length;
-                        for (int k = 0; k < xj; k++)
+                        int PosNums = _TmLinPos.Length;
+                        for (int k = 0; k < PosNums; k++)
                         {
                             if (_TmCharStr[k] == "")        //空行除外
                                 continue;
@@ -874,7 +870,7 @@ namespace AldaVex
                             //这里只需要考虑单行时的对齐问题
                             if (TmLinBmp.Height > _OutScrBmpH)
                                 DestCutHei = _OutScrBmpH;
-                            if (xj == 1)        //单行时
+                            if (PosNums == 1)        //单行时
                             {
                                 if (_RowScrSat == 0)
                                 {
@@ -956,8 +952,8 @@ namespace AldaVex
                     }
                     else                 //竖向滚动，横向不变,多行空行也要显示出来
                     {
-                        int xj = _TmLinPos.Length;
-                        for (int k = 0; k < xj; k++)
+                        int PosNums = _TmLinPos.Length;
+                        for (int k = 0; k < PosNums; k++)
                         {
                             System.Drawing.Rectangle[] TempPos = (System.Drawing.Rectangle[])PosInfo[k];
                             TmLinBmp = DrawOneLinStr(k,ref TempPos,0);
@@ -1025,16 +1021,15 @@ namespace AldaVex
             if (_AllStrNum == 0)	//0长度直接返回
             {
                 BmpInfo = new System.Drawing.Bitmap(_OutScrBmpW, _OutScrBmpH);
-                System.Drawing.Graphics G_Graphics = System.Drawing.Graphics.FromImage(BmpInfo);
-                G_Graphics.Clear(Color.Black);//将底色去掉
-                G_Graphics.Dispose();
+                System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(BmpInfo);
+                MyGraphics.Clear(Color.Black);//将底色去掉
+                MyGraphics.Dispose();
                 return true;
             }
             //先判行的个数
             else
             {
-                System.Drawing.Size OutScrSize = new Size();
-                OutScrSize = ComputerPageN();
+                System.Drawing.Size OutScrSize = ComputerPageN();
                 //重新计算总屏的大小
                 BmpInfo = new System.Drawing.Bitmap(OutScrSize.Width, OutScrSize.Height);
                 System.Drawing.Graphics MyGraphics = System.Drawing.Graphics.FromImage(BmpInfo);
@@ -1046,15 +1041,15 @@ namespace AldaVex
                 {
                     if (_OutSeparScr)                       //是分屏
                     {
-                        string[] G_Buff = _SeparRow.Split(';');
-                        int npj = G_Buff.Length;
+                        string[] ScrRows = _SeparRow.Split(';');
+                        int ScrNums = ScrRows.Length;
                         //准备分屏之后的合并
                         if (_OutDirect == 0)     //横向排列
                         {
-                            for (int k = 0; k < npj; k++)
+                            for (int k = 0; k < ScrNums; k++)
                             {
                                 //绘制显示矩阵
-                                TmLinBmp = DrawMulLinStr(G_Buff[k]);
+                                TmLinBmp = DrawMulLinStr(ScrRows[k]);
                                 //贴图
                                 MyGraphics.DrawImage(TmLinBmp, new System.Drawing.Rectangle(k*_OutScrBmpW, 0, _OutScrBmpW, _OutScrBmpH),
                                                                 new System.Drawing.Rectangle(0, 0, _OutScrBmpW, _OutScrBmpH),
@@ -1064,10 +1059,10 @@ namespace AldaVex
                         }
                         else                    //纵向排列
                         {
-                            for (int k = 0; k < npj; k++)
+                            for (int k = 0; k < ScrNums; k++)
                             {
                                 //绘制显示矩阵
-                                TmLinBmp = DrawMulLinStr(G_Buff[k]);
+                                TmLinBmp = DrawMulLinStr(ScrRows[k]);
                                 //贴图
                                 MyGraphics.DrawImage(TmLinBmp, new System.Drawing.Rectangle(0, k*_OutScrBmpH, _OutScrBmpW, _OutScrBmpH),
                                                                 new System.Drawing.Rectangle(0, 0, _OutScrBmpW, _OutScrBmpH),
@@ -1079,8 +1074,8 @@ namespace AldaVex
                     }
                     else                //不是分屏
                     {
-                        int xj = _TmLinPos.Length;
-                        for (int k = 0; k < xj; k++)
+                        int PosNums = _TmLinPos.Length;
+                        for (int k = 0; k < PosNums; k++)
                         {
                             if (_TmCharStr[k] == "")        //空行除外
                                 continue;
@@ -1094,7 +1089,7 @@ namespace AldaVex
                             //这里只需要考虑单行时的对齐问题
                             if (TmLinBmp.Height > _OutScrBmpH)
                                 DestCutHei = _OutScrBmpH;
-                            if (xj == 1)        //单行时
+                            if (PosNums == 1)        //单行时
                             {
                                 if (_RowScrSat == 0)
                                 {
@@ -1176,8 +1171,8 @@ namespace AldaVex
                     }
                     else                 //竖向滚动，横向不变
                     {
-                        int xj = _TmLinPos.Length;
-                        for (int k = 0; k < xj; k++)
+                        int PosNums = _TmLinPos.Length;
+                        for (int k = 0; k < PosNums; k++)
                         {
                             TmLinBmp = DrawOneLinStr(k);
                             SourCoordX = 0;
