@@ -1885,127 +1885,127 @@ namespace AldaVex
             int OldH = _Draw_DrawBuf.Height;
             if (CurRowN > 0)
             {
-                Bitmap oO1 = new Bitmap(_Draw_DrawBuf.Width, _Draw_Obj.LinPos[CurRowN - 1].Y + _Draw_Obj.LinSize[CurRowN - 1].Height);
-                Graphics oGG1 = Graphics.FromImage(oO1);
-                oGG1.Clear(_ClientRec_Back);
-                oGG1.DrawImage(_Draw_DrawBuf, new Rectangle(0, 0, _Draw_DrawBuf.Width, oO1.Height), new Rectangle(0, 0, _Draw_DrawBuf.Width, oO1.Height), GraphicsUnit.Pixel);
-                oGG1.Dispose();
+                Bitmap OldCacheBuf = new Bitmap(_Draw_DrawBuf.Width, _Draw_Obj.LinPos[CurRowN - 1].Y + _Draw_Obj.LinSize[CurRowN - 1].Height);
+                Graphics tmpGraph = Graphics.FromImage(OldCacheBuf);
+                tmpGraph.Clear(_ClientRec_Back);
+                tmpGraph.DrawImage(_Draw_DrawBuf, new Rectangle(0, 0, _Draw_DrawBuf.Width, OldCacheBuf.Height), new Rectangle(0, 0, _Draw_DrawBuf.Width, OldCacheBuf.Height), GraphicsUnit.Pixel);
+                tmpGraph.Dispose();
                 //
                 _Draw_DrawBuf.Dispose();
                 _Draw_DrawBuf = new System.Drawing.Bitmap(_ViewWidth, DrawH);
                 _Draw_DrawBuf.MakeTransparent(System.Drawing.Color.Black);
-                oGG1 = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
-                oGG1.Clear(_ClientRec_Back);
-                oGG1.DrawImage(oO1, new Rectangle(0, 0, _ViewWidth, oO1.Height), new Rectangle(0, 0, _ViewWidth, oO1.Height), GraphicsUnit.Pixel);
-                oGG1.Dispose();
-                oO1.Dispose();
+                tmpGraph = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
+                tmpGraph.Clear(_ClientRec_Back);
+                tmpGraph.DrawImage(OldCacheBuf, new Rectangle(0, 0, _ViewWidth, OldCacheBuf.Height), new Rectangle(0, 0, _ViewWidth, OldCacheBuf.Height), GraphicsUnit.Pixel);
+                tmpGraph.Dispose();
+                OldCacheBuf.Dispose();
             }
             else
             {
                 _Draw_DrawBuf.Dispose();
                 _Draw_DrawBuf = new System.Drawing.Bitmap(_ViewWidth, DrawH);
                 _Draw_DrawBuf.MakeTransparent(System.Drawing.Color.Black);
-                Graphics oGG1 = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
-                oGG1.Clear(_ClientRec_Back);
-                oGG1.Dispose();
+                Graphics tmpGraph = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
+                tmpGraph.Clear(_ClientRec_Back);
+                tmpGraph.Dispose();
             }
             //
-            Graphics oGG = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
+            Graphics Draw_DrawBufGG = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
             //
-            for (int iSCN = CurRowN; iSCN < StrLineN; iSCN++)
+            for (int RowN = CurRowN; RowN < StrLineN; RowN++)
             {
-                if (_Draw_Obj.CharStr[iSCN].Length > 0)
+                if (_Draw_Obj.CharStr[RowN].Length > 0)
                 {
-                    if (_Draw_Obj.CharStr[iSCN].Substring(0, 1) != "\r")
+                    if (_Draw_Obj.CharStr[RowN].Substring(0, 1) != "\r")
                     {
                         //绘制字符串
-                        String DrawStr = _Draw_Obj.CharStr[iSCN];
+                        String DrawStr = _Draw_Obj.CharStr[RowN];
 
-                        DrawObj.CharStruct[] CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[iSCN];
-                        Bitmap oO = new Bitmap(_Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height);
-                        Graphics oGG1 = Graphics.FromImage(oO);
-                        oGG1.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
-                        oGG1.TextContrast = 0;
+                        DrawObj.CharStruct[] CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[RowN];
+                        Bitmap LineBmp = new Bitmap(_Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height);
+                        Graphics tmpGraph = Graphics.FromImage(LineBmp);
+                        tmpGraph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+                        tmpGraph.TextContrast = 0;
                         //
-                        Point plPoint1;
-                        plPoint1 = new Point();
-                        Color tParam;
-                        int LineH = _Draw_Obj.LinSize[iSCN].Height;
+                        Point DrawPos;
+                        DrawPos = new Point();
+                        Color DrawCol;
+                        int LineH = _Draw_Obj.LinSize[RowN].Height;
                         int StrLen = DrawStr.Length;
                         for (int i = 0; i < StrLen; i++)
                         {
-                            plPoint1.X = CharInfo[i].DrawPos.X;
+                            DrawPos.X = CharInfo[i].DrawPos.X;
                             if (CharInfo[i].PosSat == 0)
                             {
-                                plPoint1.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
+                                DrawPos.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
                             }
                             else
                             {
-                                plPoint1.Y = CharInfo[i].DrawPos.Y;
+                                DrawPos.Y = CharInfo[i].DrawPos.Y;
                             }
                             if (CharInfo[i].SelSat == 0)
                             {
-                                tParam = CharInfo[i].Back_Col;
+                                DrawCol = CharInfo[i].Back_Col;
                             }
                             else
                             {
-                                tParam = Color.FromArgb(255 - CharInfo[i].Back_Col.R, 255 - CharInfo[i].Back_Col.G, 255 - CharInfo[i].Back_Col.B);
+                                DrawCol = Color.FromArgb(255 - CharInfo[i].Back_Col.R, 255 - CharInfo[i].Back_Col.G, 255 - CharInfo[i].Back_Col.B);
                             }
-                            if (tParam != System.Drawing.Color.Black)
+                            if (DrawCol != System.Drawing.Color.Black)
                             {
-                                oGG1.FillRectangle(new SolidBrush(tParam), plPoint1.X, plPoint1.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
+                                tmpGraph.FillRectangle(new SolidBrush(DrawCol), DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
                             }
                         }
                         //
                         for (int i = 0; i < StrLen; i++)
                         {
-                            plPoint1.X = CharInfo[i].DrawPos.X;
+                            DrawPos.X = CharInfo[i].DrawPos.X;
                             if (CharInfo[i].PosSat == 0)
                             {
-                                plPoint1.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
+                                DrawPos.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
                             }
                             else
                             {
-                                plPoint1.Y = CharInfo[i].DrawPos.Y;
+                                DrawPos.Y = CharInfo[i].DrawPos.Y;
                             }
                             if (CharInfo[i].SelSat == 0)
                             {
-                                tParam = CharInfo[i].Char_Col;
+                                DrawCol = CharInfo[i].Char_Col;
                             }
                             else
                             {
-                                tParam = Color.FromArgb(255 - CharInfo[i].Char_Col.R, 255 - CharInfo[i].Char_Col.G, 255 - CharInfo[i].Char_Col.B);
+                                DrawCol = Color.FromArgb(255 - CharInfo[i].Char_Col.R, 255 - CharInfo[i].Char_Col.G, 255 - CharInfo[i].Char_Col.B);
                             }
                             if (CharInfo[i].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i, 1)) <= 0x9fa5))
                             {
-                                oGG1.TranslateTransform(plPoint1.X + CharInfo[i].RingRect.Width / 2, plPoint1.Y + CharInfo[i].RingRect.Height / 2);
-                                oGG1.RotateTransform(-90);
-                                oGG1.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(tParam), -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), StringFormat.GenericTypographic);
-                                oGG1.ResetTransform();
+                                tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
+                                tmpGraph.RotateTransform(-90);
+                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(DrawCol), -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), StringFormat.GenericTypographic);
+                                tmpGraph.ResetTransform();
                             }
                             else
                             {                            
-                                oGG1.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(tParam), plPoint1, StringFormat.GenericTypographic);
+                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(DrawCol), DrawPos, StringFormat.GenericTypographic);
                             }
                             //
                         }
-                        oGG1.Dispose();
+                        tmpGraph.Dispose();
                         //
-                        Rectangle tSourR = new Rectangle(0, _Draw_Obj.LinPos[iSCN].Y, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height);
+                        Rectangle DestRect = new Rectangle(0, _Draw_Obj.LinPos[RowN].Y, _Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height);
                         if (_Draw_Obj.LinSat == 1)
                         {
-                            tSourR.Offset((_LineWidth - _Draw_Obj.LinSize[iSCN].Width) / 2, 0);
+                            DestRect.Offset((_LineWidth - _Draw_Obj.LinSize[RowN].Width) / 2, 0);
                         }
                         else if (_Draw_Obj.LinSat == 2)
                         {
-                            tSourR.Offset(_LineWidth - _Draw_Obj.LinSize[iSCN].Width, 0);
+                            DestRect.Offset(_LineWidth - _Draw_Obj.LinSize[RowN].Width, 0);
                         }
-                        oGG.DrawImage(oO, tSourR, new Rectangle(0, 0, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height), GraphicsUnit.Pixel);
-                        oO.Dispose();
+                        Draw_DrawBufGG.DrawImage(LineBmp, DestRect, new Rectangle(0, 0, _Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height), GraphicsUnit.Pixel);
+                        LineBmp.Dispose();
                     }
                 }
             }
-            oGG.Dispose();
+            Draw_DrawBufGG.Dispose();
             //
             if (DrawH != OldH)
             {
@@ -2065,91 +2065,91 @@ namespace AldaVex
                 if (_Draw_Obj.CharStr[_CurWorkRow].Substring(0, 1) != "\r")
                 {
                     //begin to draw current strings
-                    Bitmap oO = new Bitmap(_Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height);
-                    Graphics tmpGraph = Graphics.FromImage(oO);
+                    Bitmap LineBmp = new Bitmap(_Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                    Graphics tmpGraph = Graphics.FromImage(LineBmp);
                     tmpGraph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
                     tmpGraph.TextContrast = 0;
                     //
-                    Point plPoint1;
-                    plPoint1 = new Point();
+                    Point DrawPos;
+                    DrawPos = new Point();
                     int LineH = _Draw_Obj.LinSize[_CurWorkRow].Height;
                     int StrLen = DrawStr.Length;
                     for (int i = 0; i < StrLen; i++)
                     {
-                        plPoint1.X = CharInfo[i].DrawPos.X;
+                        DrawPos.X = CharInfo[i].DrawPos.X;
                         if (CharInfo[i].PosSat == 0)
                         {
-                            plPoint1.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
+                            DrawPos.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
                         }
                         else
                         {
-                            plPoint1.Y = CharInfo[i].DrawPos.Y;
+                            DrawPos.Y = CharInfo[i].DrawPos.Y;
                         }
                         if (CharInfo[i].Back_Col != Color.Black)
                         {
-                            tmpGraph.FillRectangle(new SolidBrush(CharInfo[i].Back_Col), plPoint1.X, plPoint1.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
+                            tmpGraph.FillRectangle(new SolidBrush(CharInfo[i].Back_Col), DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
                         }
                     }
                     for (int i = 0; i < StrLen; i++)
                     {
-                        plPoint1.X = CharInfo[i].DrawPos.X;
+                        DrawPos.X = CharInfo[i].DrawPos.X;
                         if (CharInfo[i].PosSat == 0)
                         {
-                            plPoint1.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
+                            DrawPos.Y = CharInfo[i].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i].BackRect.Height) * VerAlig_But);
                         }
                         else
                         {
-                            plPoint1.Y = CharInfo[i].DrawPos.Y;
+                            DrawPos.Y = CharInfo[i].DrawPos.Y;
                         }
                         if (CharInfo[i].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i, 1)) <= 0x9fa5))
                         {
                             tmpGraph.ResetTransform();
-                            tmpGraph.TranslateTransform(plPoint1.X + CharInfo[i].RingRect.Width / 2, plPoint1.Y + CharInfo[i].RingRect.Height / 2);
+                            tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
                             tmpGraph.RotateTransform(-90);
                             tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(CharInfo[i].Char_Col), -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), System.Drawing.StringFormat.GenericTypographic);
                         }
                         else
                         {
-                            tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(CharInfo[i].Char_Col), plPoint1, System.Drawing.StringFormat.GenericTypographic);
+                            tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(CharInfo[i].Char_Col), DrawPos, System.Drawing.StringFormat.GenericTypographic);
                         }
                     }
                     tmpGraph.Dispose();
                     //
-                    Graphics tmpGraph1 = Graphics.FromImage(_Draw_DrawBuf);
-                    tmpGraph1.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                    Graphics Draw_DrawBufGG = Graphics.FromImage(_Draw_DrawBuf);
+                    Draw_DrawBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
                     //
-                    Rectangle tSourR = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                    Rectangle DestRect = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height);
                     if (_Draw_Obj.LinSat == 1)
                     {
-                        tSourR.Offset((_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width) / 2, 0);
+                        DestRect.Offset((_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width) / 2, 0);
                     }
                     else if(_Draw_Obj.LinSat == 2)
                     {
-                        tSourR.Offset(_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width, 0);
+                        DestRect.Offset(_LineWidth - _Draw_Obj.LinSize[_CurWorkRow].Width, 0);
                     }
-                    tmpGraph1.DrawImage(oO, tSourR, new Rectangle(0, 0, _Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
-                    tmpGraph1.Dispose();
-                    oO.Dispose();
+                    Draw_DrawBufGG.DrawImage(LineBmp, DestRect, new Rectangle(0, 0, _Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
+                    Draw_DrawBufGG.Dispose();
+                    LineBmp.Dispose();
                 }
             }
             //
-            Graphics Draw_DrawBufGG = System.Drawing.Graphics.FromImage(_Draw_ViewBuf);
+            Graphics Draw_ViewBufGG = System.Drawing.Graphics.FromImage(_Draw_ViewBuf);
             if (_Draw_Obj.LinPos[_CurWorkRow].Y + _Draw_Obj.LinSize[_CurWorkRow].Height - _CurViewPos.Y > _Draw_ViewRec.Height)
             {
                 _Draw_DrawRec = new Rectangle(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
                 _CurViewPos.Y = _CurViewPos.Y + _Draw_Obj.LinSize[_CurWorkRow].Height;
                 _Draw_Caret.Caret_Y = _Draw_Caret.Caret_Y - _Draw_Obj.LinSize[_CurWorkRow].Height;
-                Draw_DrawBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
-                Draw_DrawBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
+                Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
+                Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
                 vScrollBarValSet();
             }
             else
             {
                 _Draw_DrawRec = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
-                Draw_DrawBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
-                Draw_DrawBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
+                Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
             }
-            Draw_DrawBufGG.Dispose();
+            Draw_ViewBufGG.Dispose();
         }
         //
         private void Draw_ChangeRect()
@@ -2198,11 +2198,11 @@ namespace AldaVex
         //
         private void Draw_ViewByCurViewPos()
         {
-            Graphics Draw_DrawBufGG = System.Drawing.Graphics.FromImage(_Draw_ViewBuf);
+            Graphics Draw_ViewBufGG = System.Drawing.Graphics.FromImage(_Draw_ViewBuf);
             _Draw_DrawRec = new Rectangle(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
-            Draw_DrawBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
-            Draw_DrawBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
-            Draw_DrawBufGG.Dispose();
+            Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
+            Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
+            Draw_ViewBufGG.Dispose();
             if (_Draw_Caret.Caret_View == true)
             {
                 HideCaret(this.Handle);
@@ -2676,92 +2676,92 @@ namespace AldaVex
             j = Math.Max(j, _CurEndRowOld);
             //
             Graphics Draw_DrawBufGG = System.Drawing.Graphics.FromImage(_Draw_DrawBuf);
-            for (int iSCN = i; iSCN <= j; iSCN++)
+            for (int RowN = i; RowN <= j; RowN++)
             {
-                if (_Draw_Obj.CharStr[iSCN].Length > 0)
+                if (_Draw_Obj.CharStr[RowN].Length > 0)
                 {
-                    if (_Draw_Obj.CharStr[iSCN].Substring(0, 1) != "\r")
+                    if (_Draw_Obj.CharStr[RowN].Substring(0, 1) != "\r")
                     {
                         //绘制字符串
-                        DrawStr = _Draw_Obj.CharStr[iSCN];
+                        DrawStr = _Draw_Obj.CharStr[RowN];
 
-                        CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[iSCN];
-                        Bitmap oO = new Bitmap(_Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height);
-                        Graphics oGG1 = Graphics.FromImage(oO);
-                        oGG1.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
-                        oGG1.TextContrast = 0;
+                        CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[RowN];
+                        Bitmap LineBmp = new Bitmap(_Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height);
+                        Graphics tmpGraph = Graphics.FromImage(LineBmp);
+                        tmpGraph.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+                        tmpGraph.TextContrast = 0;
                         //画选择内容背景色
-                        Point plPoint1;
-                        plPoint1 = new Point();
-                        Color tParam;
-                        int LineH = _Draw_Obj.LinSize[iSCN].Height;
+                        Point DrawPos;
+                        DrawPos = new Point();
+                        Color DrawCol;
+                        int LineH = _Draw_Obj.LinSize[RowN].Height;
                         int StrLen = DrawStr.Length;
                         for (int i1 = 0; i1 < StrLen; i1++)
                         {
-                            plPoint1.X = CharInfo[i1].DrawPos.X;
+                            DrawPos.X = CharInfo[i1].DrawPos.X;
                             if (CharInfo[i1].PosSat == 0)
                             {
-                                plPoint1.Y = CharInfo[i1].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i1].BackRect.Height) * VerAlig_But);
+                                DrawPos.Y = CharInfo[i1].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i1].BackRect.Height) * VerAlig_But);
                             }
                             else
                             {
-                                plPoint1.Y = CharInfo[i1].DrawPos.Y;
+                                DrawPos.Y = CharInfo[i1].DrawPos.Y;
                             }
                             if (CharInfo[i1].SelSat == 0)
                             {
-                                tParam = CharInfo[i1].Back_Col;
+                                DrawCol = CharInfo[i1].Back_Col;
                             }
                             else
                             {
-                                tParam = Color.FromArgb(255 - CharInfo[i1].Back_Col.R, 255 - CharInfo[i1].Back_Col.G, 255 - CharInfo[i1].Back_Col.B);
+                                DrawCol = Color.FromArgb(255 - CharInfo[i1].Back_Col.R, 255 - CharInfo[i1].Back_Col.G, 255 - CharInfo[i1].Back_Col.B);
                             }
-                            oGG1.FillRectangle(new SolidBrush(tParam), plPoint1.X, plPoint1.Y, CharInfo[i1].BackRect.Width, CharInfo[i1].BackRect.Height);
+                            tmpGraph.FillRectangle(new SolidBrush(DrawCol), DrawPos.X, DrawPos.Y, CharInfo[i1].BackRect.Width, CharInfo[i1].BackRect.Height);
                         }
                         //画文字内容前景色
                         for (int i1 = 0; i1 < StrLen; i1++)
                         {
-                            plPoint1.X = CharInfo[i1].DrawPos.X;
+                            DrawPos.X = CharInfo[i1].DrawPos.X;
                             if (CharInfo[i1].PosSat == 0)
                             {
-                                plPoint1.Y = CharInfo[i1].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i1].BackRect.Height) * VerAlig_But);
+                                DrawPos.Y = CharInfo[i1].DrawPos.Y + Convert.ToInt32((LineH - CharInfo[i1].BackRect.Height) * VerAlig_But);
                             }
                             else
                             {
-                                plPoint1.Y = CharInfo[i1].DrawPos.Y;
+                                DrawPos.Y = CharInfo[i1].DrawPos.Y;
                             }
                             if (CharInfo[i1].SelSat == 0)
                             {
-                                tParam = CharInfo[i1].Char_Col;
+                                DrawCol = CharInfo[i1].Char_Col;
                             }
                             else
                             {
-                                tParam = Color.FromArgb(255 - CharInfo[i1].Char_Col.R, 255 - CharInfo[i1].Char_Col.G, 255 - CharInfo[i1].Char_Col.B);
+                                DrawCol = Color.FromArgb(255 - CharInfo[i1].Char_Col.R, 255 - CharInfo[i1].Char_Col.G, 255 - CharInfo[i1].Char_Col.B);
                             }
                             if (CharInfo[i1].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i1, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i1, 1)) <= 0x9fa5))
                             {
-                                oGG1.TranslateTransform(plPoint1.X + CharInfo[i1].RingRect.Width / 2, plPoint1.Y + CharInfo[i1].RingRect.Height / 2);
-                                oGG1.RotateTransform(-90);
-                                oGG1.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(tParam), -(CharInfo[i1].RingRect.Height / 2), -(CharInfo[i1].RingRect.Width / 2), StringFormat.GenericTypographic);
-                                oGG1.ResetTransform();
+                                tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i1].RingRect.Width / 2, DrawPos.Y + CharInfo[i1].RingRect.Height / 2);
+                                tmpGraph.RotateTransform(-90);
+                                tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(DrawCol), -(CharInfo[i1].RingRect.Height / 2), -(CharInfo[i1].RingRect.Width / 2), StringFormat.GenericTypographic);
+                                tmpGraph.ResetTransform();
                             }
                             else
                             {
-                                oGG1.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(tParam), plPoint1, StringFormat.GenericTypographic);
+                                tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(DrawCol), DrawPos, StringFormat.GenericTypographic);
                             }                            
                         }
-                        oGG1.Dispose();
+                        tmpGraph.Dispose();
                         //
-                        Rectangle tSourR = new Rectangle(0, _Draw_Obj.LinPos[iSCN].Y, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height);
+                        Rectangle DestRect = new Rectangle(0, _Draw_Obj.LinPos[RowN].Y, _Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height);
                         if (_Draw_Obj.LinSat == 1)
                         {
-                            tSourR.Offset((_LineWidth - _Draw_Obj.LinSize[iSCN].Width) / 2, 0);
+                            DestRect.Offset((_LineWidth - _Draw_Obj.LinSize[RowN].Width) / 2, 0);
                         }
                         else if (_Draw_Obj.LinSat == 2)
                         {
-                            tSourR.Offset(_LineWidth - _Draw_Obj.LinSize[iSCN].Width, 0);
+                            DestRect.Offset(_LineWidth - _Draw_Obj.LinSize[RowN].Width, 0);
                         }
-                        Draw_DrawBufGG.DrawImage(oO, tSourR, new Rectangle(0, 0, _Draw_Obj.LinSize[iSCN].Width, _Draw_Obj.LinSize[iSCN].Height), GraphicsUnit.Pixel);
-                        oO.Dispose();
+                        Draw_DrawBufGG.DrawImage(LineBmp, DestRect, new Rectangle(0, 0, _Draw_Obj.LinSize[RowN].Width, _Draw_Obj.LinSize[RowN].Height), GraphicsUnit.Pixel);
+                        LineBmp.Dispose();
                     }
                 }
             }
