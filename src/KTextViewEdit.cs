@@ -898,10 +898,10 @@ namespace AldaVex
             //Clearning Char Sat
             for (int i = 0; i < _Draw_Obj.LinPos.Length; i++)
             {
-                DrawObj.CharStruct[] CharStruct1 = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[i];
-                for (int j = 0; j < CharStruct1.Length; j++)
+                DrawObj.CharStruct[] CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[i];
+                for (int j = 0; j < CharStructs.Length; j++)
                 {
-                    CharStruct1[j].SelSat = 0;
+                    CharStructs[j].SelSat = 0;
                 }
             }
             _RefCharInfo = false;
@@ -1137,7 +1137,7 @@ namespace AldaVex
             _ClientRec_Back = Color.Black;
             _Draw_FontCol = Color.Red;
             _Draw_BackCol = Color.Black;
-            _DrawFont = new System.Drawing.Font("宋体", (float)(12), System.Drawing.FontStyle.Regular);
+            _DrawFont = new System.Drawing.Font("宋体", 12F, System.Drawing.FontStyle.Regular);
             _CurFont_CartH = Convert.ToInt32((_DrawFont.SizeInPoints * this.CreateGraphics().DpiX / 72));
             _CurScrIndex = 0;
             //
@@ -1148,8 +1148,7 @@ namespace AldaVex
             //
             bool isHaveSimSun = false;
             System.Drawing.Text.InstalledFontCollection fonts = new System.Drawing.Text.InstalledFontCollection();
-            var infams = fonts.Families;
-            foreach (System.Drawing.FontFamily font in infams)
+            foreach (System.Drawing.FontFamily font in fonts.Families)
             {
                 SysFontNameCmb.Items.Add(font.Name);
                 char[] cs = font.GetName(0).ToCharArray();
@@ -1337,7 +1336,7 @@ namespace AldaVex
             //
             DrawLineString(_Draw_Obj.CharStr[_CurWorkRow], (DrawObj.CharStruct[])_Draw_Obj.CharInfo[_CurWorkRow]);
         }
-        //Next Char Ifo
+        //Insert Char Info
         private void InsertCharInfo(Char AddChar)
         {
             int CharInfoLen, i;
@@ -1371,7 +1370,7 @@ namespace AldaVex
             _CurWorkCol++;
             Array.Resize(ref CharInfo, CharInfoLen + 1);
             //
-            for (i = CharInfoLen; i >= _CurWorkCol; i += -1)
+            for (i = CharInfoLen; i >= _CurWorkCol; i--)
             {
                 CharInfo[i - 1].DrawPos.Offset(AddX, 0);
                 CharInfo[i - 1].RingRect.Offset(AddX, 0);
@@ -1516,48 +1515,48 @@ namespace AldaVex
                     {
                         CharInfo = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[j];
                         CharInfoLen = CharInfo.Length;
-                        int Star = 0;
-                        int Endn = CharInfo.Length;
+                        int StartN = 0;
+                        int EndN = CharInfo.Length;
                         if (_CurSelSat == 1)
                         {
                             if (j == _CurWorkRow)
                             {
-                                Star = _CurWorkCol;
+                                StartN = _CurWorkCol;
                             }
                             if (j == _CurEndRow)
                             {
-                                Endn = _CurEndCol;
+                                EndN = _CurEndCol;
                             }
                         }
                         else
                         {
                             if (j == _CurWorkRow)
                             {
-                                Endn = _CurWorkCol;
+                                EndN = _CurWorkCol;
                             }
                             if (j == _CurEndRow)
                             {
-                                Star = _CurEndCol;
+                                StartN = _CurEndCol;
                             }
                         }
-                        if (Endn - Star == CharInfoLen)
+                        if (EndN - StartN == CharInfoLen)
                         {
                             DeleteLine(j);
                         }
-                        else if (Endn > Star)
+                        else if (EndN > StartN)
                         {
-                            CharInfoLen -= Endn;
-                            AddX = CharInfo[Star].BackRect.Left - CharInfo[(Endn) - 1].BackRect.Right;
+                            CharInfoLen -= EndN;
+                            AddX = CharInfo[StartN].BackRect.Left - CharInfo[EndN - 1].BackRect.Right;
                             for (int k = 0; k < CharInfoLen; k++)
                             {
-                                CharInfo[Endn + k].DrawPos.Offset(AddX, 0);
-                                CharInfo[Endn + k].RingRect.Offset(AddX, 0);
-                                CharInfo[Endn + k].BackRect.Offset(AddX, 0);
-                                CharInfo.SetValue(CharInfo[Endn + k], Star + k);
+                                CharInfo[EndN + k].DrawPos.Offset(AddX, 0);
+                                CharInfo[EndN + k].RingRect.Offset(AddX, 0);
+                                CharInfo[EndN + k].BackRect.Offset(AddX, 0);
+                                CharInfo.SetValue(CharInfo[EndN + k], StartN + k);
                             }
-                            Array.Resize(ref CharInfo, CharInfo.Length - (Endn - Star));
+                            Array.Resize(ref CharInfo, CharInfo.Length - (EndN - StartN));
                             _Draw_Obj.CharInfo[j] = CharInfo;
-                            _Draw_Obj.CharStr[j] = _Draw_Obj.CharStr[j].Remove(Star, Endn - Star);
+                            _Draw_Obj.CharStr[j] = _Draw_Obj.CharStr[j].Remove(StartN, EndN - StartN);
                         }
                     }
                     _CurWorkRow = i;
@@ -1861,14 +1860,14 @@ namespace AldaVex
             }
             else
             {
-                Size tmpS0 = TextRenderer.MeasureText(MeasureGG, StrChar, MChar.Char_Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
-                if (MChar.Char_Font.GdiVerticalFont && (Convert.ToChar(StrChar) >= 0x4e00 && Convert.ToChar(StrChar) <= 0x9fa5))
+                Size CharSize = TextRenderer.MeasureText(MeasureGG, StrChar, MChar.Char_Font, new Size(int.MaxValue, int.MaxValue), TextFormatFlags.NoPadding);
+                if (MChar.Char_Font.GdiVerticalFont && (StrChar[0] >= 0x4e00 && StrChar[0] <= 0x9fa5))
                 {
-                    MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, Convert.ToInt32(tmpS0.Height), Convert.ToInt32(tmpS0.Width));
+                    MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, CharSize.Height, CharSize.Width);
                 }
                 else
                 {
-                    MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, Convert.ToInt32(tmpS0.Width), Convert.ToInt32(tmpS0.Height));
+                    MChar.RingRect = new Rectangle(MChar.BackRect.Left, MChar.BackRect.Top, CharSize.Width, CharSize.Height);
                 }
                 MChar.BackRect = MChar.RingRect;
                 MChar.BackRect.Width = MChar.BackRect.Width + _CurWordSpac;
@@ -1976,7 +1975,7 @@ namespace AldaVex
                             {
                                 DrawCol = Color.FromArgb(255 - CharInfo[i].Char_Col.R, 255 - CharInfo[i].Char_Col.G, 255 - CharInfo[i].Char_Col.B);
                             }
-                            if (CharInfo[i].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i, 1)) <= 0x9fa5))
+                            if (CharInfo[i].Char_Font.GdiVerticalFont && (DrawStr[i] >= 0x4e00 && DrawStr[i] <= 0x9fa5))
                             {
                                 tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
                                 tmpGraph.RotateTransform(-90);
@@ -2101,7 +2100,7 @@ namespace AldaVex
                         {
                             DrawPos.Y = CharInfo[i].DrawPos.Y;
                         }
-                        if (CharInfo[i].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i, 1)) <= 0x9fa5))
+                        if (CharInfo[i].Char_Font.GdiVerticalFont && (DrawStr[i] >= 0x4e00 && DrawStr[i] <= 0x9fa5))
                         {
                             tmpGraph.ResetTransform();
                             tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
@@ -2615,7 +2614,7 @@ namespace AldaVex
             }
             else
             {
-                //'取出最上部及最底部的行号
+                //取出最上部及最底部的行号
                 i = Math.Min(_CurWorkRow, _CurEndRowOld);
                 j = Math.Max(_CurWorkRow, _CurEndRowOld);
                 for (k = i, maxx = j; k <= maxx; k++)
@@ -2737,7 +2736,7 @@ namespace AldaVex
                             {
                                 DrawCol = Color.FromArgb(255 - CharInfo[i1].Char_Col.R, 255 - CharInfo[i1].Char_Col.G, 255 - CharInfo[i1].Char_Col.B);
                             }
-                            if (CharInfo[i1].Char_Font.GdiVerticalFont && (Convert.ToChar(DrawStr.Substring(i1, 1)) >= 0x4e00 && Convert.ToChar(DrawStr.Substring(i1, 1)) <= 0x9fa5))
+                            if (CharInfo[i1].Char_Font.GdiVerticalFont && (DrawStr[i1] >= 0x4e00 && DrawStr[i1] <= 0x9fa5))
                             {
                                 tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i1].RingRect.Width / 2, DrawPos.Y + CharInfo[i1].RingRect.Height / 2);
                                 tmpGraph.RotateTransform(-90);
@@ -2770,55 +2769,55 @@ namespace AldaVex
         //
         private String GetColNameByColVal(Color Col)
         {
-            String tmpSt = "";
+            String ColName = "";
             switch (Col.Name)
             {
                 case "Red":
-                    tmpSt = _CurLangInfo[0];
+                    ColName = _CurLangInfo[0];
                     break;
                 case "Green":
-                    tmpSt = _CurLangInfo[1];
+                    ColName = _CurLangInfo[1];
                     break;
                 case "Blue":
-                    tmpSt = _CurLangInfo[2];
+                    ColName = _CurLangInfo[2];
                     break;
                 case "Yellow":
-                    tmpSt = _CurLangInfo[3];
+                    ColName = _CurLangInfo[3];
                     break;
                 case "Aqua":
-                    tmpSt = _CurLangInfo[4];
+                    ColName = _CurLangInfo[4];
                     break;
                 case "Magenta":
-                    tmpSt = _CurLangInfo[5];
+                    ColName = _CurLangInfo[5];
                     break;
                 case "Wheat":
-                    tmpSt = _CurLangInfo[6];
+                    ColName = _CurLangInfo[6];
                     break;
                 case "Black":
-                    tmpSt = _CurLangInfo[7];
+                    ColName = _CurLangInfo[7];
                     break;
                 default:
-                    tmpSt =_CurLangInfo[0];
+                    ColName =_CurLangInfo[0];
                             break;
             }
-            return tmpSt;
+            return ColName;
         }
         //
         private Color GetColValByIndex(int IndexCol)
         {
-            Color tmpParam = Color.Red;
+            Color ColVal = Color.Red;
             if (_ColType == 0)
             {
                 switch (IndexCol)
                 {
                     case 0:
-                        tmpParam = Color.Red;
+                        ColVal = Color.Red;
                         break;
                     case 1:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                     default:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                 }
             }
@@ -2827,19 +2826,19 @@ namespace AldaVex
                 switch (IndexCol)
                 {
                     case 0:
-                        tmpParam = Color.Red;
+                        ColVal = Color.Red;
                         break;
                     case 1:
-                        tmpParam = Color.Green;
+                        ColVal = Color.Green;
                         break;
                     case 2:
-                        tmpParam = Color.Yellow;
+                        ColVal = Color.Yellow;
                         break;
                     case 3:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                     default:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                 }
             }
@@ -2848,35 +2847,35 @@ namespace AldaVex
                 switch (IndexCol)
                 {
                     case 0:
-                        tmpParam = Color.Red;
+                        ColVal = Color.Red;
                         break;
                     case 1:
-                        tmpParam = Color.Green;
+                        ColVal = Color.Green;
                         break;
                     case 2:
-                        tmpParam = Color.Blue;
+                        ColVal = Color.Blue;
                         break;
                     case 3:
-                        tmpParam = Color.Yellow;
+                        ColVal = Color.Yellow;
                         break;
                     case 4:
-                        tmpParam = Color.Aqua;
+                        ColVal = Color.Aqua;
                         break;
                     case 5:
-                        tmpParam = Color.Magenta;
+                        ColVal = Color.Magenta;
                         break;
                     case 6:
-                        tmpParam = Color.Wheat;
+                        ColVal = Color.Wheat;
                         break;
                     case 7:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                     default:
-                        tmpParam = Color.Black;
+                        ColVal = Color.Black;
                         break;
                 }
             }
-            return tmpParam;
+            return ColVal;
         }
         //
         private void SetViewPosBySel()
@@ -2934,50 +2933,50 @@ namespace AldaVex
         //
         private void AddNewLine()
         {
-            int num1 = _Draw_Obj.LinPos.Length;
-            Point[] pointArray1 = _Draw_Obj.LinPos;
-            Array.Resize<Point>(ref pointArray1, num1 + 1);
-            _Draw_Obj.LinPos = pointArray1;
-            Size[] sizeArray1 = _Draw_Obj.LinSize;
-            Array.Resize<Size>(ref sizeArray1, num1 + 1);
-            _Draw_Obj.LinSize = sizeArray1;
-            String[] textArray1 = _Draw_Obj.CharStr;
-            Array.Resize<String>(ref textArray1, num1 + 1);
-            textArray1[num1] = "";
-            _Draw_Obj.CharStr = textArray1;
+            int PosNums = _Draw_Obj.LinPos.Length;
+            Point[] LinPos = _Draw_Obj.LinPos;
+            Array.Resize(ref LinPos, PosNums + 1);
+            _Draw_Obj.LinPos = LinPos;
+            Size[] LinSize = _Draw_Obj.LinSize;
+            Array.Resize(ref LinSize, PosNums + 1);
+            _Draw_Obj.LinSize = LinSize;
+            String[] CharStr = _Draw_Obj.CharStr;
+            Array.Resize(ref CharStr, PosNums + 1);
+            CharStr[PosNums] = "";
+            _Draw_Obj.CharStr = CharStr;
             DrawObj.CharStruct[] CharInfoArray = new DrawObj.CharStruct[0];
             _Draw_Obj.CharInfo.Add(CharInfoArray);
         }
         //
         private void DeleteLine(int LineNum)
         {
-            Point[] pointArray1 = _Draw_Obj.LinPos;
-            Size[] sizeArray1 = _Draw_Obj.LinSize;
-            String[] textArray1 = _Draw_Obj.CharStr;
-            int num1 = pointArray1.Length - 1;
-            for (int num2 = LineNum; num2 < num1; num2++)
+            Point[] LinPos = _Draw_Obj.LinPos;
+            Size[] LinSize = _Draw_Obj.LinSize;
+            String[] CharStr = _Draw_Obj.CharStr;
+            int LineRowNum = LinPos.Length - 1;
+            for (int k = LineNum; k < LineRowNum; k++)
             {
-                pointArray1.SetValue(pointArray1[num2 + 1], num2);
-                sizeArray1.SetValue(sizeArray1[num2 + 1], num2);
-                textArray1.SetValue(textArray1[num2 + 1], num2);
+                LinPos.SetValue(LinPos[k + 1], k);
+                LinSize.SetValue(LinSize[k + 1], k);
+                CharStr.SetValue(CharStr[k + 1], k);
             }
-            Array.Resize<Point>(ref pointArray1, num1);
-            Array.Resize<Size>(ref sizeArray1, num1);
-            Array.Resize<String>(ref textArray1, num1);
-            _Draw_Obj.CharStr = textArray1;
-            _Draw_Obj.LinSize = sizeArray1;
-            _Draw_Obj.LinPos = pointArray1;
+            Array.Resize(ref LinPos, LineRowNum);
+            Array.Resize(ref LinSize, LineRowNum);
+            Array.Resize(ref CharStr, LineRowNum);
+            _Draw_Obj.CharStr = CharStr;
+            _Draw_Obj.LinSize = LinSize;
+            _Draw_Obj.LinPos = LinPos;
             _Draw_Obj.CharInfo.Remove(_Draw_Obj.CharInfo[LineNum]);
         }
         //
         private void SetImcCaretPos()
         {
-            IntPtr tmpHWND;
-            tmpHWND = ImmGetContext(this.Handle);
+            IntPtr hIMC;
+            hIMC = ImmGetContext(this.Handle);
             _DrawImPos.ptCurrentPos.X = _Draw_Caret.Caret_X;
             _DrawImPos.ptCurrentPos.Y = _Draw_Caret.Caret_Y + 10;
-            bool tempBool = ImmSetCompositionWindow(tmpHWND, ref _DrawImPos);
-            ImmReleaseContext(this.Handle, tmpHWND);
+            ImmSetCompositionWindow(hIMC, ref _DrawImPos);
+            ImmReleaseContext(this.Handle, hIMC);
             ChangeCaretInfo();
             HideCaret(this.Handle);
             Draw_ChangeRect();
@@ -2987,7 +2986,7 @@ namespace AldaVex
         private void CopySelString()
         {
             int i, j, MinRowN, MaxRowN;
-            RichTextBox oRTB1 = new RichTextBox();
+            RichTextBox RtfBox = new RichTextBox();
             MinRowN = Math.Min(_CurEndRow, _CurWorkRow);
             MaxRowN = Math.Max(_CurEndRow, _CurWorkRow);
             for (int k = MinRowN; k <= MaxRowN; k++)
@@ -3026,15 +3025,15 @@ namespace AldaVex
                 }
                 for (int v = i; v < j; v++)
                 {
-                    oRTB1.SelectionColor = CharInfo[v].Char_Col;
-                    oRTB1.SelectionFont = CharInfo[v].Char_Font;
-                    oRTB1.AppendText(DrawStr.Substring(v, 1));
+                    RtfBox.SelectionColor = CharInfo[v].Char_Col;
+                    RtfBox.SelectionFont = CharInfo[v].Char_Font;
+                    RtfBox.AppendText(DrawStr.Substring(v, 1));
                 }
             }
-            oRTB1.SelectAll();
+            RtfBox.SelectAll();
             System.Windows.Forms.Clipboard.Clear();
-            System.Windows.Forms.Clipboard.SetData(System.Windows.Forms.DataFormats.Rtf, oRTB1.SelectedRtf);
-            oRTB1.Dispose();
+            System.Windows.Forms.Clipboard.SetData(System.Windows.Forms.DataFormats.Rtf, RtfBox.SelectedRtf);
+            RtfBox.Dispose();
         }
         //粘贴剪贴板的内容(RTF保留字体和颜色)
         private void PasteClipStr()
@@ -3044,11 +3043,11 @@ namespace AldaVex
             String PasteStr = "";
             Font OldFont = _DrawFont;
             Color OldCol = _Draw_FontCol;
-            RichTextBox oRTB1 = new RichTextBox();
+            RichTextBox RtfBox = new RichTextBox();
             if (System.Windows.Forms.Clipboard.ContainsData(System.Windows.Forms.DataFormats.Rtf))
             {
-                oRTB1.Rtf = (String)System.Windows.Forms.Clipboard.GetData(System.Windows.Forms.DataFormats.Rtf);
-                PasteStr = oRTB1.Text;
+                RtfBox.Rtf = (String)System.Windows.Forms.Clipboard.GetData(System.Windows.Forms.DataFormats.Rtf);
+                PasteStr = RtfBox.Text;
                 //RTF结尾的\par不是新行
                 if (PasteStr.EndsWith("\n"))
                 {
@@ -3066,11 +3065,11 @@ namespace AldaVex
                 {
                     continue;
                 }
-                if (oRTB1.TextLength > 0)
+                if (RtfBox.TextLength > 0)
                 {
-                    oRTB1.Select(i, 1);
-                    _DrawFont = oRTB1.SelectionFont;
-                    _Draw_FontCol = oRTB1.SelectionColor;
+                    RtfBox.Select(i, 1);
+                    _DrawFont = RtfBox.SelectionFont;
+                    _Draw_FontCol = RtfBox.SelectionColor;
                     for (k = 0; k < 8; k++)
                     {
                         if (GetColValByIndex(k).ToArgb() == _Draw_FontCol.ToArgb())
@@ -3091,7 +3090,7 @@ namespace AldaVex
             }
             _DrawFont = OldFont;
             _Draw_FontCol = OldCol;
-            oRTB1.Dispose();
+            RtfBox.Dispose();
         }
         //
         private void ComputerSelChar()
@@ -3193,21 +3192,21 @@ namespace AldaVex
                 DrawObj.CharStruct[] CharStructs;
                 if (_CurSelSat > 0)
                 {
-                    //'替换掉相应位置的属性
+                    //替换掉相应位置的属性
                     int i, j;
-                    int miN = Math.Min(_CurEndRow, _CurWorkRow);
-                    for (int minerow = Math.Max(_CurEndRow, _CurWorkRow), tmpN1 = miN; tmpN1 <= minerow; tmpN1++)
+                    int minN = Math.Min(_CurEndRow, _CurWorkRow);
+                    for (int maxN = Math.Max(_CurEndRow, _CurWorkRow), k = minN; k <= maxN; k++)
                     {
-                        CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[tmpN1];
+                        CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
                         i = 0;
                         j = CharStructs.Length;
                         if (_CurEndRow > _CurWorkRow)
                         {
-                            if (tmpN1 == _CurWorkRow)
+                            if (k == _CurWorkRow)
                             {
                                 i = _CurWorkCol;
                             }
-                            if (tmpN1 == _CurEndRow)
+                            if (k == _CurEndRow)
                             {
                                 j = _CurEndCol;
                             }
@@ -3219,27 +3218,27 @@ namespace AldaVex
                         }
                         else
                         {
-                            if (tmpN1 == _CurWorkRow)
+                            if (k == _CurWorkRow)
                             {
                                 j = _CurWorkCol;
                             }
-                            if (tmpN1 == _CurEndRow)
+                            if (k == _CurEndRow)
                             {
                                 i = _CurEndCol;
                             }
                         }
-                        for (int tmpN2 = i; tmpN2 < j; tmpN2++)
+                        for (int tmpN = i; tmpN < j; tmpN++)
                         {
-                            if (CharStructs[tmpN2].Char_Font.OriginalFontName != _DrawFont.OriginalFontName)
+                            if (CharStructs[tmpN].Char_Font.OriginalFontName != _DrawFont.OriginalFontName)
                             {
-                                CharStructs[tmpN2].Char_Font = new Font(_DrawFont.OriginalFontName, CharStructs[tmpN2].Char_Font.Size, CharStructs[tmpN2].Char_Font.Style);
-                                MeasureCharInfo(ref CharStructs[tmpN2], _Draw_Obj.CharStr[tmpN1].Substring(tmpN2, 1));
+                                CharStructs[tmpN].Char_Font = new Font(_DrawFont.OriginalFontName, CharStructs[tmpN].Char_Font.Size, CharStructs[tmpN].Char_Font.Style);
+                                MeasureCharInfo(ref CharStructs[tmpN], _Draw_Obj.CharStr[k].Substring(tmpN, 1));
                             }
                         }
                     }
-                    Rest_RangeCharInfo(miN);
+                    Rest_RangeCharInfo(minN);
                     ComputerCaretPos();
-                    DrawAllString(miN);
+                    DrawAllString(minN);
                     Draw_ViewByCurViewPos();
                     OutScrBmp();
                 }
@@ -3280,21 +3279,21 @@ namespace AldaVex
                 DrawObj.CharStruct[] CharStructs;
                 if (_CurSelSat > 0)
                 {
-                    //'替换掉相应位置的属性
+                    //替换掉相应位置的属性
                     int i, j;
-                    int miN = Math.Min(_CurEndRow, _CurWorkRow);
-                    for (int minerow = Math.Max(_CurEndRow, _CurWorkRow), tmpN1 = miN; tmpN1 <= minerow; tmpN1++)
+                    int minN = Math.Min(_CurEndRow, _CurWorkRow);
+                    for (int maxN = Math.Max(_CurEndRow, _CurWorkRow), k = minN; k <= maxN; k++)
                     {
-                        CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[tmpN1];
+                        CharStructs = (DrawObj.CharStruct[])_Draw_Obj.CharInfo[k];
                         i = 0;
                         j = CharStructs.Length;
                         if (_CurEndRow > _CurWorkRow)
                         {
-                            if (tmpN1 == _CurWorkRow)
+                            if (k == _CurWorkRow)
                             {
                                 i = _CurWorkCol;
                             }
-                            if (tmpN1 == _CurEndRow)
+                            if (k == _CurEndRow)
                             {
                                 j = _CurEndCol;
                             }
@@ -3306,27 +3305,27 @@ namespace AldaVex
                         }
                         else
                         {
-                            if (tmpN1 == _CurWorkRow)
+                            if (k == _CurWorkRow)
                             {
                                 j = _CurWorkCol;
                             }
-                            if (tmpN1 == _CurEndRow)
+                            if (k == _CurEndRow)
                             {
                                 i = _CurEndCol;
                             }
                         }
-                        for (int tmpN2 = i; tmpN2 < j; tmpN2++)
+                        for (int tmpN = i; tmpN < j; tmpN++)
                         {
-                            if (CharStructs[tmpN2].Char_Font.Size != _DrawFont.Size)
+                            if (CharStructs[tmpN].Char_Font.Size != _DrawFont.Size)
                             {
-                                CharStructs[tmpN2].Char_Font = new Font(CharStructs[tmpN2].Char_Font.OriginalFontName, _DrawFont.Size, CharStructs[tmpN2].Char_Font.Style);
-                                MeasureCharInfo(ref CharStructs[tmpN2], _Draw_Obj.CharStr[tmpN1].Substring(tmpN2, 1));
+                                CharStructs[tmpN].Char_Font = new Font(CharStructs[tmpN].Char_Font.OriginalFontName, _DrawFont.Size, CharStructs[tmpN].Char_Font.Style);
+                                MeasureCharInfo(ref CharStructs[tmpN], _Draw_Obj.CharStr[k].Substring(tmpN, 1));
                             }
                         }
                     }
-                    Rest_RangeCharInfo(miN);
+                    Rest_RangeCharInfo(minN);
                     ComputerCaretPos();
-                    DrawAllString(miN);
+                    DrawAllString(minN);
                     Draw_ViewByCurViewPos();
                     OutScrBmp();
                 }
