@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AldaVex.Tests
 {
-    // Jobs 1-3: typing, deleting and moving the caret, through the control's key and mouse input
+    // Typing, deleting and moving the caret, through the control's key and mouse input
     public class EditingTests
     {
         // The place just after a row's last visible character

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace AldaVex.Tests
 {
-    // Jobs 6-7: formatting characters from the toolbar, and laying the rows out
+    // Formatting characters from the toolbar, and laying the rows out
     public class FormatTests
     {
         [Fact]

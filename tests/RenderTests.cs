@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AldaVex.Tests
 {
-    // Job 11: DrawObj lays the typed rows out for the sign and renders them in each mode
+    // DrawObj lays the typed rows out for the sign and renders them in each mode
     public class RenderTests
     {
         static EditorHost Typed(bool MulLine, bool Separ, int Direct, string Size, string Text)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AldaVex.Tests
 {
-    // Jobs 4-5: selecting with the mouse, and the clipboard
+    // Selecting with the mouse, and the clipboard
     public class SelectionTests
     {
         static int[] Selected(EditorHost e, int Row)

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace AldaVex.Tests
 {
-    // Jobs 8-10: previewing screens, loading an object, and the language table
+    // Previewing screens, loading an object, and the language table
     public class ViewTests
     {
         [Fact]
