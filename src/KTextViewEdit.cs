@@ -3088,6 +3088,8 @@ namespace AldaVex
                     InsertCharInfo(PasteStr[i] == '\n' ? '\r' : PasteStr[i]);
                 }
             }
+            //AddCharInfo只送出最后一行,粘贴改了的各行都要重画
+            Draw_ViewByCurViewPos();
             _DrawFont = OldFont;
             _Draw_FontCol = OldCol;
             RtfBox.Dispose();
