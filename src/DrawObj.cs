@@ -505,7 +505,8 @@ namespace AldaVex
                 Back_Col = CharInfo[k].Back_Col;
                 if (Back_Col != System.Drawing.Color.Black)        //有设置字符底色
                 {
-                    MyGraphics.FillRectangle(new System.Drawing.SolidBrush(Back_Col), DrawPos.X, DrawPos.Y, CharInfo[k].BackRect.Width, CharInfo[k].BackRect.Height);
+                    using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(Back_Col))
+                        MyGraphics.FillRectangle(BackBrush, DrawPos.X, DrawPos.Y, CharInfo[k].BackRect.Width, CharInfo[k].BackRect.Height);
                 }
                 if (Line.Substring(k, 1) != "\n")
                 {
@@ -529,12 +530,14 @@ namespace AldaVex
                 {
                     MyGraphics.TranslateTransform(DrawPos.X + CharInfo[k].RingRect.Width/2, DrawPos.Y + CharInfo[k].RingRect.Height/2);		  //转换坐标系绘图,由于坐标系转换,X和Y是反的
                     MyGraphics.RotateTransform(-90);			//逆时针旋转90度
-                    MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, new System.Drawing.SolidBrush(Char_Col), -CharInfo[k].RingRect.Height/2, -CharInfo[k].RingRect.Width/2, System.Drawing.StringFormat.GenericTypographic);		//转换坐标系绘图
+                    using (System.Drawing.SolidBrush CharBrush = new System.Drawing.SolidBrush(Char_Col))
+                        MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, CharBrush, -CharInfo[k].RingRect.Height/2, -CharInfo[k].RingRect.Width/2, System.Drawing.StringFormat.GenericTypographic);		//转换坐标系绘图
                     MyGraphics.ResetTransform();    //复位变换
                 }
                 else
                 {
-                    MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, new System.Drawing.SolidBrush(Char_Col), DrawPos, System.Drawing.StringFormat.GenericTypographic);
+                    using (System.Drawing.SolidBrush CharBrush = new System.Drawing.SolidBrush(Char_Col))
+                        MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, CharBrush, DrawPos, System.Drawing.StringFormat.GenericTypographic);
                 }
             }
             
@@ -569,7 +572,8 @@ namespace AldaVex
                 Back_Col = CharInfo[k].Back_Col;
                 if (Back_Col != System.Drawing.Color.Black)        //有设置字符底色
                 {
-                    MyGraphics.FillRectangle(new System.Drawing.SolidBrush(Back_Col), DrawPos.X, DrawPos.Y, CharInfo[k].BackRect.Width, CharInfo[k].BackRect.Height);
+                    using (System.Drawing.SolidBrush BackBrush = new System.Drawing.SolidBrush(Back_Col))
+                        MyGraphics.FillRectangle(BackBrush, DrawPos.X, DrawPos.Y, CharInfo[k].BackRect.Width, CharInfo[k].BackRect.Height);
                 }
             }
                     
@@ -587,12 +591,14 @@ namespace AldaVex
                 {
                     MyGraphics.TranslateTransform(DrawPos.X + CharInfo[k].RingRect.Width/2, DrawPos.Y + CharInfo[k].RingRect.Height/2);		  //转换坐标系绘图,由于坐标系转换,X和Y是反的
                     MyGraphics.RotateTransform(-90);			//逆时针旋转90度
-                    MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, new System.Drawing.SolidBrush(Char_Col), -CharInfo[k].RingRect.Height/2, -CharInfo[k].RingRect.Width/2, System.Drawing.StringFormat.GenericTypographic);		//转换坐标系绘图
+                    using (System.Drawing.SolidBrush CharBrush = new System.Drawing.SolidBrush(Char_Col))
+                        MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, CharBrush, -CharInfo[k].RingRect.Height/2, -CharInfo[k].RingRect.Width/2, System.Drawing.StringFormat.GenericTypographic);		//转换坐标系绘图
                     MyGraphics.ResetTransform();    //复位变换
                 }
                 else
                 {
-                    MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, new System.Drawing.SolidBrush(Char_Col), DrawPos, System.Drawing.StringFormat.GenericTypographic);
+                    using (System.Drawing.SolidBrush CharBrush = new System.Drawing.SolidBrush(Char_Col))
+                        MyGraphics.DrawString(Line.Substring(k, 1), CharInfo[k].Char_Font, CharBrush, DrawPos, System.Drawing.StringFormat.GenericTypographic);
                 }
             }
             

@@ -1952,7 +1952,8 @@ namespace AldaVex
                             }
                             if (DrawCol != System.Drawing.Color.Black)
                             {
-                                tmpGraph.FillRectangle(new SolidBrush(DrawCol), DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
+                                using (SolidBrush BackBrush = new SolidBrush(DrawCol))
+                                    tmpGraph.FillRectangle(BackBrush, DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
                             }
                         }
                         //
@@ -1979,12 +1980,14 @@ namespace AldaVex
                             {
                                 tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
                                 tmpGraph.RotateTransform(-90);
-                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(DrawCol), -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), StringFormat.GenericTypographic);
+                                using (SolidBrush CharBrush = new SolidBrush(DrawCol))
+                                    tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, CharBrush, -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), StringFormat.GenericTypographic);
                                 tmpGraph.ResetTransform();
                             }
                             else
                             {                            
-                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(DrawCol), DrawPos, StringFormat.GenericTypographic);
+                                using (SolidBrush CharBrush = new SolidBrush(DrawCol))
+                                    tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, CharBrush, DrawPos, StringFormat.GenericTypographic);
                             }
                             //
                         }
@@ -2086,7 +2089,8 @@ namespace AldaVex
                         }
                         if (CharInfo[i].Back_Col != Color.Black)
                         {
-                            tmpGraph.FillRectangle(new SolidBrush(CharInfo[i].Back_Col), DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
+                            using (SolidBrush BackBrush = new SolidBrush(CharInfo[i].Back_Col))
+                                tmpGraph.FillRectangle(BackBrush, DrawPos.X, DrawPos.Y, CharInfo[i].BackRect.Width, CharInfo[i].BackRect.Height);
                         }
                     }
                     for (int i = 0; i < StrLen; i++)
@@ -2105,17 +2109,20 @@ namespace AldaVex
                             tmpGraph.ResetTransform();
                             tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i].RingRect.Width / 2, DrawPos.Y + CharInfo[i].RingRect.Height / 2);
                             tmpGraph.RotateTransform(-90);
-                            tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(CharInfo[i].Char_Col), -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), System.Drawing.StringFormat.GenericTypographic);
+                            using (SolidBrush CharBrush = new SolidBrush(CharInfo[i].Char_Col))
+                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, CharBrush, -(CharInfo[i].RingRect.Height / 2), -(CharInfo[i].RingRect.Width / 2), System.Drawing.StringFormat.GenericTypographic);
                         }
                         else
                         {
-                            tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, new SolidBrush(CharInfo[i].Char_Col), DrawPos, System.Drawing.StringFormat.GenericTypographic);
+                            using (SolidBrush CharBrush = new SolidBrush(CharInfo[i].Char_Col))
+                                tmpGraph.DrawString(DrawStr.Substring(i, 1), CharInfo[i].Char_Font, CharBrush, DrawPos, System.Drawing.StringFormat.GenericTypographic);
                         }
                     }
                     tmpGraph.Dispose();
                     //
                     Graphics Draw_DrawBufGG = Graphics.FromImage(_Draw_DrawBuf);
-                    Draw_DrawBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                    using (SolidBrush BackBrush = new SolidBrush(_ClientRec_Back))
+                        Draw_DrawBufGG.FillRectangle(BackBrush, 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
                     //
                     Rectangle DestRect = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _Draw_Obj.LinSize[_CurWorkRow].Width, _Draw_Obj.LinSize[_CurWorkRow].Height);
                     if (_Draw_Obj.LinSat == 1)
@@ -2138,14 +2145,16 @@ namespace AldaVex
                 _Draw_DrawRec = new Rectangle(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
                 _CurViewPos.Y = _CurViewPos.Y + _Draw_Obj.LinSize[_CurWorkRow].Height;
                 _Draw_Caret.Caret_Y = _Draw_Caret.Caret_Y - _Draw_Obj.LinSize[_CurWorkRow].Height;
-                Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
+                using (SolidBrush BackBrush = new SolidBrush(_ClientRec_Back))
+                    Draw_ViewBufGG.FillRectangle(BackBrush, 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
                 Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
                 vScrollBarValSet();
             }
             else
             {
                 _Draw_DrawRec = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
-                Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                using (SolidBrush BackBrush = new SolidBrush(_ClientRec_Back))
+                    Draw_ViewBufGG.FillRectangle(BackBrush, 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
                 Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
             }
             Draw_ViewBufGG.Dispose();
@@ -2199,7 +2208,8 @@ namespace AldaVex
         {
             Graphics Draw_ViewBufGG = System.Drawing.Graphics.FromImage(_Draw_ViewBuf);
             _Draw_DrawRec = new Rectangle(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
-            Draw_ViewBufGG.FillRectangle(new SolidBrush(_ClientRec_Back), 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
+            using (SolidBrush BackBrush = new SolidBrush(_ClientRec_Back))
+                Draw_ViewBufGG.FillRectangle(BackBrush, 0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height);
             Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, 0, _Draw_ViewRec.Width, _Draw_ViewRec.Height), new RectangleF(0, _CurViewPos.Y, _Draw_ViewRec.Width, _Draw_ViewRec.Height), GraphicsUnit.Pixel);
             Draw_ViewBufGG.Dispose();
             if (_Draw_Caret.Caret_View == true)
@@ -2714,7 +2724,8 @@ namespace AldaVex
                             {
                                 DrawCol = Color.FromArgb(255 - CharInfo[i1].Back_Col.R, 255 - CharInfo[i1].Back_Col.G, 255 - CharInfo[i1].Back_Col.B);
                             }
-                            tmpGraph.FillRectangle(new SolidBrush(DrawCol), DrawPos.X, DrawPos.Y, CharInfo[i1].BackRect.Width, CharInfo[i1].BackRect.Height);
+                            using (SolidBrush BackBrush = new SolidBrush(DrawCol))
+                                tmpGraph.FillRectangle(BackBrush, DrawPos.X, DrawPos.Y, CharInfo[i1].BackRect.Width, CharInfo[i1].BackRect.Height);
                         }
                         //画文字内容前景色
                         for (int i1 = 0; i1 < StrLen; i1++)
@@ -2740,12 +2751,14 @@ namespace AldaVex
                             {
                                 tmpGraph.TranslateTransform(DrawPos.X + CharInfo[i1].RingRect.Width / 2, DrawPos.Y + CharInfo[i1].RingRect.Height / 2);
                                 tmpGraph.RotateTransform(-90);
-                                tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(DrawCol), -(CharInfo[i1].RingRect.Height / 2), -(CharInfo[i1].RingRect.Width / 2), StringFormat.GenericTypographic);
+                                using (SolidBrush CharBrush = new SolidBrush(DrawCol))
+                                    tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, CharBrush, -(CharInfo[i1].RingRect.Height / 2), -(CharInfo[i1].RingRect.Width / 2), StringFormat.GenericTypographic);
                                 tmpGraph.ResetTransform();
                             }
                             else
                             {
-                                tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, new SolidBrush(DrawCol), DrawPos, StringFormat.GenericTypographic);
+                                using (SolidBrush CharBrush = new SolidBrush(DrawCol))
+                                    tmpGraph.DrawString(DrawStr.Substring(i1, 1), CharInfo[i1].Char_Font, CharBrush, DrawPos, StringFormat.GenericTypographic);
                             }                            
                         }
                         tmpGraph.Dispose();
