@@ -2154,7 +2154,7 @@ namespace AldaVex
             {
                 _Draw_DrawRec = new Rectangle(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
                 using (SolidBrush BackBrush = new SolidBrush(_ClientRec_Back))
-                    Draw_ViewBufGG.FillRectangle(BackBrush, 0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
+                    Draw_ViewBufGG.FillRectangle(BackBrush, 0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height);
                 Draw_ViewBufGG.DrawImage(_Draw_DrawBuf, new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y - _CurViewPos.Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), new RectangleF(0, _Draw_Obj.LinPos[_CurWorkRow].Y, _ViewWidth, _Draw_Obj.LinSize[_CurWorkRow].Height), GraphicsUnit.Pixel);
             }
             Draw_ViewBufGG.Dispose();
